@@ -63,7 +63,7 @@ namespace TalbeNia.Communicator.NASA
 		{
             //프로토콜 XML을 파싱한다. (Schema Validation을 위해 ValidationType.Schema Setting)
             XmlSchemaSet schemaSet = new XmlSchemaSet();
-            schemaSet.Add("urn:AirKitRuleSchema", Application.StartupPath + @".\Projects\RuleScript\AirKitRuleSchema.xsd");
+            schemaSet.Add("urn:AirKitRuleSchema", Application.StartupPath + @"\Projects\RuleScript\AirKitRuleSchema.xsd");
 
             XmlReaderSettings readerSettings = new XmlReaderSettings();
             // A DTD is allowed in the rule file, but with no resolver nothing outside the file is
@@ -77,7 +77,7 @@ namespace TalbeNia.Communicator.NASA
             readerSettings.ValidationEventHandler += new ValidationEventHandler(Event_ValidationError);
 
             //변경된 규칙 xml을 얻는다.
-            byte[] buffer = GetBufferProtocolXml(Application.StartupPath + @".\Projects\RuleScript\NASA.ptc");
+            byte[] buffer = GetBufferProtocolXml(Application.StartupPath + @"\Projects\RuleScript\NASA.ptc");
 
             Stream stream = new MemoryStream(buffer);
             XmlReader reader = XmlReader.Create(stream, readerSettings);

@@ -67,6 +67,11 @@ namespace TalbeNia.Service
 
         public void Initialize()
         {
+            _installInfoWorkThread = new BackgroundWorker();
+            _installInfoWorkThread.WorkerReportsProgress = true;
+            _installInfoWorkThread.DoWork += new DoWorkEventHandler(_installInfoWorkThread_DoWork);
+            _installInfoWorkThread.ProgressChanged += new ProgressChangedEventHandler(_installInfoWorkThread_ProgressChanged);
+            _installInfoWorkThread.RunWorkerAsync();
         }
 
         private void _installInfoWorkThread_ProgressChanged(object sender, ProgressChangedEventArgs e)
@@ -159,7 +164,7 @@ namespace TalbeNia.Service
         /// </summary>
         public int GetSetLayerChannel()
         {
-            var mainCtrls = FindDeviceUnits(NAddress.AddressClass.Controller);
+            var mainCtrls = FindDeviceUnits(NAddress.AddressClass.Outdoor);
 
             if (mainCtrls.Count == 0)
             {
@@ -194,7 +199,7 @@ namespace TalbeNia.Service
         {
             foreach (DeviceUnit dev in _devices.Values)
             {
-                if (dev.Address.Class == NAddress.AddressClass.Controller)
+                if (dev.Address.Class == NAddress.AddressClass.Outdoor)
                 {
                     if (dev.Address.SetAddress == 0)
                     {
@@ -431,7 +436,7 @@ namespace TalbeNia.Service
                     NPacket packet6 = NPacket.Create(e.DataEntity.NSenderAddress, NPacketType.Request, NDataType.DataRead, (ushort)1539, new byte[10]);
                     ServiceManager.CommunicationService.NSendAsync(packet6);
                 }
-                else if (e.DataEntity.NSenderAddress.Class == NAddress.AddressClass.Controller)
+                else if (e.DataEntity.NSenderAddress.Class == NAddress.AddressClass.Outdoor)
                 {
                     NPacket packet2 = NPacket.Create(e.DataEntity.NSenderAddress, NPacketType.Request, NDataType.DataRead, (ushort)1543, new byte[10]);
                     ServiceManager.CommunicationService.NSendAsync(packet2);
@@ -466,7 +471,7 @@ namespace TalbeNia.Service
                 ServiceManager.CommunicationService.NSendAsync(packet8);
 
                 // Read 1548 is sent only to controllers, after the reads shared by all classes.
-                if (e.DataEntity.NSenderAddress.Class == NAddress.AddressClass.Controller)
+                if (e.DataEntity.NSenderAddress.Class == NAddress.AddressClass.Outdoor)
                 {
                     NPacket packet9 = NPacket.Create(e.DataEntity.NSenderAddress, NPacketType.Request, NDataType.DataRead, (ushort)1548, new byte[10]);
                     ServiceManager.CommunicationService.NSendAsync(packet9);
@@ -495,7 +500,7 @@ namespace TalbeNia.Service
 
             // Only the controller with set address 0 may rename the recording files, and only when
             // both the record service and the saved-data instance exist.
-            if (ServiceManager.ExcelRecordService != null && ServiceManager.CommunicationService.getSavedDataInstance != null && e.DataEntity.NSenderAddress.Class == NAddress.AddressClass.Controller && e.DataEntity.NSenderAddress.SetAddress == 0)
+            if (ServiceManager.ExcelRecordService != null && ServiceManager.CommunicationService.getSavedDataInstance != null && e.DataEntity.NSenderAddress.Class == NAddress.AddressClass.Outdoor && e.DataEntity.NSenderAddress.SetAddress == 0)
             {
                 // Serial text can carry NUL padding, so it is stripped before comparing. If the
                 // current raw file name already holds the serial, nothing is renamed, so repeated
@@ -565,7 +570,7 @@ namespace TalbeNia.Service
             switch (filter)
             {
                 case "Main":
-                    if (addressClass == NAddress.AddressClass.Controller)
+                    if (addressClass == NAddress.AddressClass.Outdoor)
                     {
                         foreach (var device in allDevices)
                         {

@@ -5,10 +5,8 @@ using System.Threading;
 using System.Windows;
 using System.ComponentModel;
 
-using TalbeNia.Model;
 using TalbeNia.Shared;
 using TalbeNia.Shared.NASA;
-using TalbeNia.Diagnostics;
 using TalbeNia.Service;
 using TalbeNia.Shared.IO;
 using TalbeNia.Communicator.NASA;
@@ -157,7 +155,7 @@ namespace TalbeNia.Service
                 // The broadcast scope follows the class of the first entry only. Gateway targets
                 // use the module broadcast and all others the set broadcast, so a list is expected
                 // to hold one address class.
-                if (_targetAddressList[0].Address.Class == NAddress.AddressClass.Gateway)
+                if (_targetAddressList[0].Address.Class == NAddress.AddressClass.Outdoor)
                 {
                     packet = NPacket.Create(NAddress.ModuleBroadCast, NPacketType.Download, NDataType.Notification, messageSet);
                 }
@@ -353,7 +351,7 @@ namespace TalbeNia.Service
             NAddress updateAdr = null;
             // When the gateway's set-0 unit was not itself a target, it is reset back to normal
             // silent mode here. TryResetWithRoleAssign had switched it into gateway mode.
-            if ((_targetAddressList[0].Address.Class == NAddress.AddressClass.Gateway) &&
+            if ((_targetAddressList[0].Address.Class == NAddress.AddressClass.Outdoor) &&
                 (_targetAddressList[0].Address.SetAddress != 0) )
             {
                 updateAdr = _targetAddressList[0].Address.Clone();
@@ -377,7 +375,7 @@ namespace TalbeNia.Service
             if ((_targetAddressList.Length == 1 && _targetAddressList[0].Address.SetAddress == 0))
                 return true;
 
-            if (_targetAddressList[0].Address.Class == NAddress.AddressClass.Gateway)
+            if (_targetAddressList[0].Address.Class == NAddress.AddressClass.Outdoor)
             {
                 NAddress adr = _targetAddressList[0].Address.Clone();
                 adr.SetAddress = 0x00;
@@ -405,7 +403,7 @@ namespace TalbeNia.Service
 
             foreach (DeviceUpdateItemInfo device in _targetAddressList)
             {
-                if (device.Address.Class == NAddress.AddressClass.Gateway
+                if (device.Address.Class == NAddress.AddressClass.Outdoor
                     && device.Address.SetAddress == 0)
                 {
                     existOutdoorMain = true;
@@ -415,7 +413,7 @@ namespace TalbeNia.Service
             // For gateway targets, the set-0 unit at the same gateway must be in gateway mode to
             // relay the download. When that unit is not itself a target, it is put into that mode
             // here.
-            if (_targetAddressList[0].Address.Class == NAddress.AddressClass.Gateway && !existOutdoorMain)
+            if (_targetAddressList[0].Address.Class == NAddress.AddressClass.Outdoor && !existOutdoorMain)
             {
                 outdoorUnit = _targetAddressList[0].Address.Clone();
                 outdoorUnit.SetAddress = 0x00;

@@ -133,9 +133,9 @@ namespace TalbeNia.Service
             // Both templates are read before AssignReservedWord and before the event hookups.
             // Those steps walk the template rows, so an entity that arrived earlier would find no
             // rows to update.
-            _dataSet.ReadXml(Application.StartupPath + @".\Projects\RuleScript\ReportDataSetTemplate.xml");
+            _dataSet.ReadXml(Application.StartupPath + @"\Projects\RuleScript\ReportDataSetTemplate.xml");
             _testRunResultDataSet = new TestRunResultDataSet();
-            _testRunResultDataSet.ReadXml(Application.StartupPath + @".\Projects\RuleScript\TestRunResultDataSetTemplate.xml");
+            _testRunResultDataSet.ReadXml(Application.StartupPath + @"\Projects\RuleScript\TestRunResultDataSetTemplate.xml");
 
             AssignReservedWord();
             InitializeDataTable();
@@ -158,6 +158,10 @@ namespace TalbeNia.Service
             UpdateOutdoorInfoTable(e);
             UpdateIndoorInfoTable(e);
             UpdateTestRunResultDataTable(e);
+
+            ReportOutdoorData reportOutdoor = GetOutdoor(e.DataEntity.NSenderAddress.SetAddress);
+            if (e.DataEntity.NSenderAddress.Class == NAddress.AddressClass.Outdoor && reportOutdoor != null)
+                reportOutdoor.ReportData[ExtractProtocolID(e.DataEntity.ID)] = e.DataEntity.TextValue;
         }
 
         public void Initialize()
@@ -564,6 +568,9 @@ namespace TalbeNia.Service
                     // The raw address string is stored here because UpdateOutdoorInfoTable parses
                     // it back with NAddress.Parse.
                     row["AddressNumber"] = e.Device.Address.ToString();
+                    ReportOutdoorData reportOutdoor = new ReportOutdoorData();
+                    reportOutdoor.OutdoorAddr = e.Device.Address.SetAddress;
+                    _reportOutdoorDataList.Add(reportOutdoor);
                     break;
             }
 

@@ -154,7 +154,7 @@ namespace TalbeNia.View
                     addClass = thisAdd;
                     DeviceUpdateItemInfo _thisItemInfo = new DeviceUpdateItemInfo();
                     _thisItemInfo.Address = thisAdd;
-                    _thisItemInfo.Status = DeviceUpdateItemInfo.DownloadStatus.Ready;
+                    _thisItemInfo.Status = DeviceUpdateItemInfo.DownloadStatus.Processing;
                     updateItemInfo.Add(_thisItemInfo);
                 }
             }
@@ -189,7 +189,7 @@ namespace TalbeNia.View
                 // Outdoor units with SetAddress 0 are moved to the end of the array handed to the
                 // service. Removing at i and appending keeps Count unchanged, so the loop still
                 // ends.
-                if (updateItemInfo[i].Address.Class == NAddress.AddressClass.OutdoorUnit && updateItemInfo[i].Address.SetAddress == 0)
+                if (updateItemInfo[i].Address.Class == NAddress.AddressClass.Outdoor && updateItemInfo[i].Address.SetAddress == 0)
                 {
                     DeviceUpdateItemInfo tempInfo = updateItemInfo[i];
                     updateItemInfo.RemoveAt(i);
@@ -209,8 +209,8 @@ namespace TalbeNia.View
         /// </summary>
         private void DeviceUnitService_DeviceAdded(object sender, DeviceAddedEventArgs e)
         {
-            if ((_uiDeviceTypeCombo.SelectedIndex == 0 && e.Device.Address.Class == NAddress.AddressClass.IndoorUnit) ||
-                (_uiDeviceTypeCombo.SelectedIndex == 1 && e.Device.Address.Class == NAddress.AddressClass.OutdoorUnit) ||
+            if ((_uiDeviceTypeCombo.SelectedIndex == 0 && e.Device.Address.Class == NAddress.AddressClass.Indoor) ||
+                (_uiDeviceTypeCombo.SelectedIndex == 1 && e.Device.Address.Class == NAddress.AddressClass.Outdoor) ||
                 (_uiDeviceTypeCombo.SelectedIndex == 2 && e.Device.Address.Class == NAddress.AddressClass.MCU)
                 )
             {
@@ -267,8 +267,8 @@ namespace TalbeNia.View
                     // index-to-class mapping must stay in step with the combo items and the switch
                     // in _uiDeviceTypeCombo_SelectedIndexChanged. The single & evaluates both
                     // sides, which gives the same result as && here.
-                    if ((_uiDeviceTypeCombo.SelectedIndex == 0 & adr.Class != NAddress.AddressClass.IndoorUnit) ||
-                        (_uiDeviceTypeCombo.SelectedIndex == 1 & adr.Class != NAddress.AddressClass.OutdoorUnit) ||
+                    if ((_uiDeviceTypeCombo.SelectedIndex == 0 & adr.Class != NAddress.AddressClass.Indoor) ||
+                        (_uiDeviceTypeCombo.SelectedIndex == 1 & adr.Class != NAddress.AddressClass.Outdoor) ||
                         (_uiDeviceTypeCombo.SelectedIndex == 2 & adr.Class != NAddress.AddressClass.MCU) ||
                         (_uiDeviceTypeCombo.SelectedIndex == 3 & adr.Class != NAddress.AddressClass.OnoffController) ||
                         (_uiDeviceTypeCombo.SelectedIndex == 4 & adr.Class != NAddress.AddressClass.PIM) ||
@@ -414,10 +414,10 @@ namespace TalbeNia.View
             switch (this._uiDeviceTypeCombo.SelectedIndex)
             {
                 case 0:     // Indoor "IndoorUnit"         
-                    targetList = ServiceManager.DeviceUnitService.FindDeviceUnits(NAddress.AddressClass.IndoorUnit);
+                    targetList = ServiceManager.DeviceUnitService.FindDeviceUnits(NAddress.AddressClass.Indoor);
                     break;
                 case 1:     // OutdoorUnit
-                    targetList = ServiceManager.DeviceUnitService.FindDeviceUnits(NAddress.AddressClass.OutdoorUnit);
+                    targetList = ServiceManager.DeviceUnitService.FindDeviceUnits(NAddress.AddressClass.Outdoor);
                     break;
                 case 2:     // MCU
                     targetList = ServiceManager.DeviceUnitService.FindDeviceUnits(NAddress.AddressClass.MCU);

@@ -49,7 +49,7 @@ namespace TalbeNia.View
         {
             SetupIndoorListView();
 
-            List<DeviceUnit> devices = ServiceManager.DeviceUnitService.FindDeviceUnits(NAddress.AddressClass.IndoorUnit);
+            List<DeviceUnit> devices = ServiceManager.DeviceUnitService.FindDeviceUnits(NAddress.AddressClass.Indoor);
             foreach (DeviceUnit device in devices)
             {
                 // Dictionary.Add throws if the service returns the same Key twice.
@@ -187,7 +187,7 @@ namespace TalbeNia.View
 
         void DeviceUnitService_DeviceAdded(object sender, DeviceAddedEventArgs e)
         {
-            if (e.Device.Address.Class == NAddress.AddressClass.IndoorUnit)
+            if (e.Device.Address.Class == NAddress.AddressClass.Indoor)
             {
                 // Skips devices that are already listed, so a repeated DeviceAdded event neither
                 // adds a second row nor subscribes EntityUpdated twice.

@@ -59,7 +59,7 @@ namespace TalbeNia.View
 		/// </summary>
 		private void button1_Click(object sender, EventArgs e)
 		{
-            _service.RequestAdbormalDataHistory(EepromHistoryOperation.GetAbnormalHistory); 
+            _service.RequestAdbormalDataHistory(EepromHistoryOperation.ErrorCycle); 
         }
 
     }

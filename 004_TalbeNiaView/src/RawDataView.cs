@@ -46,7 +46,7 @@ namespace TalbeNia.View
             // RMC address.
             foreach (var du in ServiceManager.DeviceUnitService.Devices.Values)
             {
-                if (du.Address.Class == NAddress.AddressClass.B0_INDOOR)
+                if (du.Address.Class == NAddress.AddressClass.Indoor)
                 {
                     var addr = new SelectedIndoor(du.Address);
                     _foundIndoorUnits.Add(du.Address.Key, addr);
@@ -144,7 +144,7 @@ namespace TalbeNia.View
 
         private void DeviceUnitService_DeviceAdded(object sender, DeviceAddedEventArgs e)
         {
-            if (e.Device.Address.Class == NAddress.AddressClass.B0_INDOOR)
+            if (e.Device.Address.Class == NAddress.AddressClass.Indoor)
             {
                 SelectedIndoor addr = new SelectedIndoor(e.Device.Address);
                 // The same unit can be announced more than once. Keying by address stops duplicate
@@ -160,7 +160,7 @@ namespace TalbeNia.View
 
         private void DeviceUnitService_DeviceAdded(object sender, DataEntityEventArgs e)
         {
-            if (e.DataEntity.NSenderAddress.Class == NAddress.AddressClass.B0_INDOOR)
+            if (e.DataEntity.NSenderAddress.Class == NAddress.AddressClass.Indoor)
             {
                 SelectedIndoor addr = new SelectedIndoor(e.DataEntity.NSenderAddress);
 
@@ -178,7 +178,7 @@ namespace TalbeNia.View
 
         private void DeviceRMCAddressEntityUpdate(object sender, DataEntityEventArgs e)
         {
-            if (e.DataEntity.NSenderAddress.Class == NAddress.AddressClass.B0_INDOOR)
+            if (e.DataEntity.NSenderAddress.Class == NAddress.AddressClass.Indoor)
             {
                 if (e.DataEntity.ID.Equals("LVAR_ad_address_rmc"))
                 {

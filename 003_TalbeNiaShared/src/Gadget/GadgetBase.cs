@@ -3,7 +3,7 @@ using System.Collections.Generic;
 
 using System.Xml.XPath;
 
-using TalbeNia.Shared.NASA.NAddress;
+using static TalbeNia.Shared.NASA.NAddress;
 
 namespace TalbeNia.Shared.Gadget
 {
@@ -162,6 +162,7 @@ namespace TalbeNia.Shared.Gadget
             // navigator, which later steps may move.
             _addressClass = InitializeDeviceType(_parser);
             InitializeAppearance();
+            InitializeValidDeviceAddress();
 
             XPathNavigator gadgteValueDevice = _parser.SelectSingleNode("./ns:DeviceToJoin");
             if (gadgteValueDevice != null)

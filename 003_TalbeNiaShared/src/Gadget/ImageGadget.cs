@@ -133,6 +133,11 @@ namespace TalbeNia.Shared.Gadget
                 factorInfo.LocationX = Convert.ToInt16(factorNav.GetAttribute("LocationX", ""));
                 factorInfo.LocationY = Convert.ToInt16(factorNav.GetAttribute("LocationY", ""));
 
+                DisplayKEY key = new DisplayKEY(factorInfo.DeviceAddr, factorInfo.ProtocolID);
+                if (!_valueDictionary.ContainsKey(key))
+                    _valueDictionary.Add(key, new GadgetEntity(factorInfo.DeviceAddr, factorInfo.ProtocolID, name));
+                factorInfo.Value = _valueDictionary[key];
+
                 _factorInfos.Add(factorInfo);
             }
 

@@ -1,0 +1,28 @@
+namespace TalbeNia.Communicator.NASA
+{
+    /// <summary>
+    /// The option code text of a unit's 10-byte option structure.
+    /// </summary>
+    public static class IndoorOptionCode
+    {
+        /// <summary>
+        /// "1" followed by the two upper-case hex digits of each byte, e.g. bytes 02 1A ... give
+        /// "1021A..."; empty for a structure that is not 10 bytes long.
+        /// </summary>
+        public static string ToString(byte[] structure)
+        {
+            if (structure.Length != 10)
+                return string.Empty;
+
+            string outputCode = "1";
+            for (int i = 0; i <= 9; i++)
+            {
+                int x = structure[i] >> 4;
+                int y = structure[i] & 0x0F;
+                outputCode += x.ToString("X");
+                outputCode += y.ToString("X");
+            }
+            return outputCode;
+        }
+    }
+}
