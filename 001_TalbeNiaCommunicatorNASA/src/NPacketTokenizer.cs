@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using TalbeNia.Shared;
+using TalbeNia.Shared.NASA;
 
 namespace TalbeNia.Communicator.NASA
 {
