@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.Windows.Forms;
 using TalbeNia.Service;
 using TalbeNia.Shared;
-using TalbeNia.SharedFactories;
 using TalbeNia.Shared.NASA;
 using TalbeNia.Service.EEPROM;
 
@@ -189,7 +188,7 @@ namespace TalbeNia.View
                        packet = NPacket.Create(selectedDeviceUnit.Address, NPacketType.Setting, NDataType.Enum, 16390, 3);
                         break;
                     // This case sends the same value, 3, as High.
-                    case "Toubo":
+                    case "Turbo":
                        packet = NPacket.Create(selectedDeviceUnit.Address, NPacketType.Setting, NDataType.Enum, 16390, 3);
                         break;
                     case "Off":

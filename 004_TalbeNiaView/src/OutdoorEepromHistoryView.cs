@@ -6,9 +6,6 @@ using TalbeNia.Shared.NASA;
 using TalbeNia.Service;
 using TalbeNia.Service.EEPROM;
 using TalbeNia.View;
-using TalbeNia.SharedFactories;
-using TalbeNia.Service.EEPROM.ModelDefine;
-using TalbeNia.Service.EEPROM.ModelMapper;
 
 namespace TalbeNia.View
 {
