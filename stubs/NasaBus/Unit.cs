@@ -12,7 +12,7 @@ namespace NasaBus
     /// One unit on the bus: its address and its own table of current values by message number
     /// (an int for enum / variable / long messages, bytes for structures). A message the table
     /// has no place for is refused. The network messages live in the table too: 0x2004 network
-    /// running, 0x200C reset mode, 0x200A tracking state, 0x200E download direction.
+    /// running, 0x200C reset mode, 0x200A tracking state, 0x200E download direction, 0x2200 CRC.
     /// </summary>
     internal class Unit
     {
@@ -42,6 +42,7 @@ namespace NasaBus
             Values[0x200A] = 1;
             Values[0x200C] = 0;
             Values[0x200E] = 0;
+            Values[0x2200] = 0;
             Structures[0x0605] = Encoding.UTF8.GetBytes(position);
             Structures[0x0607] = Encoding.ASCII.GetBytes(serial);
             Structures[0x0608] = Bytes(0x91, 0x01, 0x20 + code, 0x4A, 0x24, 0x03, 0x15);
