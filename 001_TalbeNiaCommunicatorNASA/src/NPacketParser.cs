@@ -529,12 +529,14 @@ namespace TalbeNia.Communicator.NASA
                         DataEntity entity4 = entity.Clone();
                         entity4.ID = "VAR_in_capacity_cool_absolute";
                         entity4.NumericValue = capa_cool;
+                        entity4.TextValue = "";
                         entity4.Unit = MeasureType.No;
                         resultEntities.Add(entity4);
 
                         DataEntity entity5 = entity.Clone();
                         entity5.ID = "VAR_in_capacity_heat_absolute";
                         entity5.NumericValue = capa_heat;
+                        entity5.TextValue = "";
                         entity5.Unit = MeasureType.No;
                         resultEntities.Add(entity5);
 

@@ -30,14 +30,15 @@ namespace NasaBus
         {
             int port = 0;
             NAddress noAck = null;
+            bool valid = true;
             for (int i = 0; i < args.Length; i++)
             {
-                if (args[i] == "--no-ack-address" && i + 1 < args.Length)
-                    noAck = NAddress.Parse(args[++i], false);
+                if (args[i] == "--no-ack-address")
+                    valid &= i + 1 < args.Length && (noAck = NAddress.Parse(args[++i], false)) != null;
                 else
-                    int.TryParse(args[i], out port);
+                    valid &= int.TryParse(args[i], out port);
             }
-            if (port <= 0 || port > 65535)
+            if (!valid || port <= 0 || port > 65535)
             {
                 Console.Error.WriteLine("usage: mono NasaBus.exe <port> [--no-ack-address CC.HH.AA]");
                 return 2;
@@ -79,7 +80,8 @@ namespace NasaBus
             byte[] buffer = new byte[4096];
             try
             {
-                lock (SendLock) _stream = client.GetStream();
+                NetworkStream stream = client.GetStream();
+                lock (SendLock) _stream = stream;
                 while (true)
                 {
                     // A frame left incomplete for a while is noise: the tokenizer drops its start.
@@ -88,7 +90,7 @@ namespace NasaBus
                         foreach (byte[] frame in tokenizer.Stale()) OnFrame(frame);
                         continue;
                     }
-                    int count = _stream.Read(buffer, 0, buffer.Length);
+                    int count = stream.Read(buffer, 0, buffer.Length);
                     if (count <= 0) break;
                     foreach (byte[] frame in tokenizer.Feed(buffer, count)) OnFrame(frame);
                 }
@@ -232,11 +234,16 @@ namespace NasaBus
             }
         }
 
+        private static readonly string[] PacketTypes = { "StandBy", "Normal", "Gathering", "Install", "Download" };
+        private static readonly string[] DataTypes = { "Undefined", "Read", "Write", "Request", "Notification", "Response", "Ack", "Nack" };
+
         private static string Describe(NPacket p)
         {
+            int type = (int)p.Command.PacketType, dataType = (int)p.Command.DataType;
             IEnumerable<string> messages = p.MessageSetList.Take(6).Select(m => m.MessageNumber.ToString("X4")
                 + (m.Kind == NMessageSet.KindStructure ? "[" + m.Structure.Length + "]" : "=" + m.MsgValue));
-            return p.Sa + ">" + p.Da + " " + p.Command.PacketType + "/" + p.Command.DataType + " #" + p.Command.PacketNumber
+            return p.Sa + ">" + p.Da + " " + (type < PacketTypes.Length ? PacketTypes[type] : type.ToString())
+                + "/" + (dataType < DataTypes.Length ? DataTypes[dataType] : dataType.ToString()) + " #" + p.Command.PacketNumber
                 + " " + string.Join(" ", messages) + (p.MessageSetList.Count > 6 ? " +" + (p.MessageSetList.Count - 6) : "");
         }
 

@@ -12,6 +12,7 @@ namespace TalbeNia.Shared.Gadget
     public class ColumnTableGadget : GadgetBase
     {
         XPathNavigator _rootXml;
+        Dictionary<string, DataEntity> _reservedWords = new Dictionary<string, DataEntity>();
 
         /// <summary>Item protocol IDs with their names, in rule order.</summary>
         public List<KeyValuePair<string, string>> Items { get; private set; }
@@ -48,13 +49,16 @@ namespace TalbeNia.Shared.Gadget
             {
                 GadgetEntity entity = new GadgetEntity(device.Address.Key, item.Key, item.Value);
                 _valueDictionary.Add(entity.ProtocolID, entity);
+                if (_reservedWords.ContainsKey(item.Key))
+                    entity.HoldingDataEntity = _reservedWords[item.Key];
                 OnGadgetValueEntityAddedEvent(entity);
             }
             OnGadgetChangedEvent();
         }
 
         /// <summary>
-        /// A reserved word ("#...") is not a unit's own value, so it reaches the item in every column.
+        /// A reserved word ("#...") is not a unit's own value, so it reaches the item in every column,
+        /// and a column that joins later starts with its last value.
         /// </summary>
         public override void UpdateDataEntity(DataEntity data)
         {
@@ -63,6 +67,7 @@ namespace TalbeNia.Shared.Gadget
                 base.UpdateDataEntity(data);
                 return;
             }
+            _reservedWords[data.ID] = data;
             foreach (GadgetEntity entity in _valueDictionary.Values)
             {
                 if (entity.ProtocolID.ProtocolID == data.ID)
