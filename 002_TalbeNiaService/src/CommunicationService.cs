@@ -312,12 +312,27 @@ namespace Communicator.Service
             });
         }
 
+        /// <summary>
+        /// A handler that throws is reported and the others go on, so the reader thread and the
+        /// program keep running.
+        /// </summary>
         private void Raise(Action action)
         {
+            SendOrPostCallback callback = state =>
+            {
+                try
+                {
+                    action();
+                }
+                catch (Exception err)
+                {
+                    Console.Error.WriteLine(err);
+                }
+            };
             if (_context == null)
-                action();
+                callback(null);
             else
-                _context.Post(state => action(), null);
+                _context.Post(callback, null);
         }
 
         private static bool IsBroadcast(NAddress address)

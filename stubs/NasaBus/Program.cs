@@ -176,13 +176,13 @@ namespace NasaBus
             Log("TX " + unit.Address + " EEPROM history op " + op + ": " + pages.Count + " pages, " + pages.Count * (lastFrag + 1) + " fragments to " + to);
         }
 
-        /// <summary>Every ~200 ms the next running unit, round robin, notifies some of its values.</summary>
+        /// <summary>Every ~50 ms the next running unit, round robin, notifies some of its values.</summary>
         private static void NotifyLoop()
         {
             int next = 0;
             while (true)
             {
-                Thread.Sleep(200);
+                Thread.Sleep(50);
                 NPacket packet = null;
                 lock (Sync)
                 {

@@ -225,6 +225,9 @@ namespace NasaBus
                 numbers = IndoorNotified;
             else if (Address.Class == NAddress.AddressClass.Outdoor)
                 numbers = ++_notifications % 5 == 0 ? OutdoorNotified.Concat(InspectNotified) : OutdoorNotified;
+            // Now and then the outdoor unit tells its serial number (a structure goes alone).
+            if (Address.Class == NAddress.AddressClass.Outdoor && _notifications % 40 == 0)
+                numbers = new ushort[] { 0x0607 };
             return NewPacket(NAddress.SelfBroadCast, NPacketType.Normal, NDataType.Notification,
                 numbers.Where(Has).Select(Current).ToList());
         }
