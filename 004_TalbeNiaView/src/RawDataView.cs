@@ -244,6 +244,7 @@ namespace TalbeNia.View
             // AddressChangeFinished closes it.
             if (msgSent == false)
             {
+                ServiceManager.EEPROMWriteService.AddressChangeFinished -= new EventHandler(EEPROMWriteService_AddressChangeFinished);
                 this.Close();
             }
             
@@ -251,6 +252,7 @@ namespace TalbeNia.View
 
         private void EEPROMWriteService_AddressChangeFinished(object sender, EventArgs e)
         {
+            ServiceManager.EEPROMWriteService.AddressChangeFinished -= new EventHandler(EEPROMWriteService_AddressChangeFinished);
             var wiredRc = ServiceManager.DeviceUnitService.FindDeviceUnits(NAddress.AddressClass.B1_WIRED_REMOTE);
             foreach (var du in wiredRc)
             {
@@ -312,13 +314,13 @@ namespace TalbeNia.View
             {
                 if (null != item.SubItems[2].Tag)
                 {
-                    msgSent = true;
                     NAddress currAddr = (NAddress)item.Tag;
 
                     // Rows the technician never edited still show "-" and get no task, but they
                     // still set IsAddrChanged.
                     if (item.SubItems[2].Text != "-")
                     {
+                        msgSent = true;
                         // Parsed as hex to match how RMC addresses are displayed, e.g. "1A"
                         // becomes 26.
                         AddressChangeTask task = new AddressChangeTask(currAddr, int.Parse(item.SubItems[2].Text, NumberStyles.HexNumber));
@@ -332,6 +334,7 @@ namespace TalbeNia.View
             ServiceManager.DeviceUnitService.DeviceAdded -= new EventHandler<DeviceAddedEventArgs>(DeviceUnitService_DeviceAdded);
             if (msgSent == false)
             {
+                ServiceManager.EEPROMWriteService.AddressChangeFinished -= new EventHandler(EEPROMWriteService_AddressChangeFinished);
                 this.Close();
             }
         }
