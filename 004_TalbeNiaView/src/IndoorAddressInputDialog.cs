@@ -1,4 +1,5 @@
 using System;
+using System.Globalization;
 using System.Windows.Forms;
 using TalbeNia.Shared;
 using TalbeNia.Shared.NASA;
@@ -6,10 +7,10 @@ using TalbeNia.Shared.NASA;
 namespace TalbeNia.View
 {
     /// <summary>
-    /// Asks for a new address for RawDataView. The address is typed in decimal (0 to 255).
-    /// Built with the indoor page's list, it returns the decimal text and refuses an address that
-    /// another row of that list already holds; built without a list (the RMC page), it returns
-    /// the address as upper-case hex, the way RawDataView shows RMC addresses.
+    /// Asks for a new address for RawDataView, 0 to 255. Built with the indoor page's list, it
+    /// takes and returns decimal text and refuses an address that another row of that list
+    /// already holds; built without a list (the RMC page), it takes hex and returns the address as
+    /// upper-case hex, the way RawDataView shows RMC addresses.
     /// </summary>
     public class IndoorAddressInputDialog : Form
     {
@@ -125,7 +126,7 @@ namespace TalbeNia.View
         void _uiOKButton_Click(object sender, EventArgs e)
         {
             byte address;
-            if (!byte.TryParse(_uiAddressText.Text.Trim(), out address))
+            if (!byte.TryParse(_uiAddressText.Text.Trim(), _addressList == null ? NumberStyles.AllowHexSpecifier : NumberStyles.Integer, CultureInfo.InvariantCulture, out address))
             {
                 MessageBox.Show(LocalText.GetInstance().GetDomainText("MSGInvalidAddress"), "Error", MessageBoxButtons.OK);
                 return;
@@ -133,7 +134,7 @@ namespace TalbeNia.View
 
             if (_addressList == null)
             {
-                // Same form as RawDataView's RMC cells, e.g. 26 becomes "1A".
+                // Same form as RawDataView's RMC cells, e.g. "1a" becomes "1A".
                 _setAddress = ((int)address).ToString("x").ToUpper();
             }
             else
