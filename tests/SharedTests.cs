@@ -192,24 +192,20 @@ namespace TalbeNia.Tests
         [Fact]
         public void FlickerTimer_TogglesTrueThenFalse()
         {
+            // The timer ticks on the thread that runs the message loop, as in the program.
             var toggles = new List<bool>();
             EventHandler<BoolEventArgs> handler = (s, e) => toggles.Add(e.Value);
-            FlickerTimer.FlickerToggled += handler;
-            FlickerTimer.Start();
-            try
+            ProgramFixture.OnUi(() =>
             {
-                DateTime end = DateTime.Now.AddSeconds(3);
-                while (toggles.Count < 2 && DateTime.Now < end)
-                {
-                    Application.DoEvents();
-                    System.Threading.Thread.Sleep(20);
-                }
-            }
-            finally
+                FlickerTimer.FlickerToggled += handler;
+                FlickerTimer.Start();
+            });
+            ProgramFixture.WaitUntil(() => ProgramFixture.OnUi(() => toggles.Count >= 2), 3000);
+            ProgramFixture.OnUi(() =>
             {
                 FlickerTimer.Stop();
                 FlickerTimer.FlickerToggled -= handler;
-            }
+            });
             Assert.Equal(new[] { true, false }, toggles.Take(2));
         }
 
