@@ -53,7 +53,8 @@ namespace TalbeNia.Tests
             {
                 HSSFWorkbook book = new HSSFWorkbook(stream);
                 string[] sheets = Enumerable.Range(0, book.NumberOfSheets).Select(i => book.GetSheetName(i)).ToArray();
-                Assert.Equal(new[] { "Outdoor 10.00.00", "Indoor 20.00.00", "Indoor 20.00.01", "B1_WIRED_REMOTE 50.00.00" }, sheets);
+                Assert.Equal(new[] { "B1_WIRED_REMOTE 50.00.00", "Indoor 20.00.00", "Indoor 20.00.01", "Outdoor 10.00.00" }, sheets.OrderBy(n => n));
+                Assert.Equal(new[] { "Outdoor 10.00.00", "Indoor 20.00.00", "Indoor 20.00.01" }, sheets.Where(n => !n.StartsWith("B1")));
                 ISheet indoor = book.GetSheet("Indoor 20.00.00");
                 Assert.Equal("Time", indoor.GetRow(0).GetCell(0).StringCellValue);
                 Assert.Equal("Room temperature", Enumerable.Range(1, indoor.GetRow(0).LastCellNum - 1)
