@@ -80,6 +80,11 @@ namespace TalbeNia.Tests
                 Assert.Contains(report.ReportDataSet.IndoorInfoTable.Cast<DataRow>(),
                     row => (string)row["SerialNumber"] == Unit("20.00.01").DataEntities["STR_ad_id_serial_number"].TextValue);
 
+                ReportDataSet.SiteInfoTableRow[] site = report.ReportDataSet.SiteInfoTable.Cast<ReportDataSet.SiteInfoTableRow>().ToArray();
+                Assert.Equal("Site", site[0].CategoryStringKey);
+                Assert.Equal(System.DateTime.Now.ToShortDateString(), site.Single(r => r.ProtocolID == "#CurrentDate").Value);
+                Assert.Equal("2", site.Single(r => r.ProtocolID == "#IndoorUnit").Value);
+
                 string svcValve = Unit("10.00.00").DataEntities["AutoCheck_SvcValve"].TextValue;
                 TestRunResultDataSet.TestRunResultTableRow row0 = report.TestRunResultDataSet.TestRunResultTable
                     .Cast<TestRunResultDataSet.TestRunResultTableRow>().Single(r => r.ProtocolID == "AutoCheck_SvcValve");
