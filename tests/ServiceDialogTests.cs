@@ -39,6 +39,12 @@ namespace TalbeNia.Tests
                 NPacket.Create(NAddress.Parse(address), NPacketType.Normal, NDataType.Read, number, 0)).State);
         }
 
+        static int Value(string address, string id)
+        {
+            Assert.True(WaitForEntity(address, id, d => true, 5000));
+            return (int)OnUi(() => Unit(address).DataEntities[id].NumericValue);
+        }
+
         static string[] Row(EmptyRoomControlDialog dialog, string address)
         {
             ListViewItem row = Control<ListView>(dialog, "_uiDeviceListView").Items.Cast<ListViewItem>()
@@ -131,6 +137,9 @@ namespace TalbeNia.Tests
         [Fact]
         public void HWTestSendsEachSettingToItsUnitAndCloseEndsTestMode()
         {
+            // The values the units hold now, put back before Close.
+            Refresh("10.00.00", 0x42F0);
+            int[] before = { Value("20.00.01", "ENUM_in_louver_hl_swing"), Value("20.00.01", "ENUM_in_fan_mode"), Value("10.00.00", "VAR_out_eev_initial_pos") };
             HWTestView view = OnUi(() =>
             {
                 HWTestView v = new HWTestView();
@@ -142,6 +151,16 @@ namespace TalbeNia.Tests
             Assert.True(WaitForEntity("20.00.01", "ENUM_in_hw_info", d => d.NumericValue == 4, 5000));
             Assert.True(WaitForEntity("10.00.00", "ENUM_in_hw_info", d => d.NumericValue == 4, 5000));
 
+            // Louver and fan items stand in the order of their values 0..3.
+            Action<object, object, int> apply = (louver, fan, eev) => OnUi(() =>
+            {
+                Control<ComboBox>(view, "_uiLouverCombo").SelectedItem = louver;
+                Click(view, "_uiApplyButton_MouseClick", Control<Button>(view, "_uiApplyLouver"));
+                Control<ComboBox>(view, "_uiFanCombo").SelectedItem = fan;
+                Click(view, "_uiApplyButton_MouseClick", Control<Button>(view, "_uiApplyFan"));
+                Control<TextBox>(view, "_uiOutdoorEEVText").Text = eev.ToString();
+                Click(view, "_uiApplyButton_MouseClick", Control<Button>(view, "_uiApplyOutdoorEEV"));
+            });
             OnUi(() =>
             {
                 ComboBox indoor = Control<ComboBox>(view, "_uiDeviceListCombo");
@@ -149,18 +168,14 @@ namespace TalbeNia.Tests
                 Assert.Equal(new[] { "20.00.00", "20.00.01" }, indoor.Items.Cast<DeviceUnit>().Select(u => u.Address.ToString()).OrderBy(a => a));
                 Assert.Equal(new[] { "10.00.00" }, outdoor.Items.Cast<DeviceUnit>().Select(u => u.Address.ToString()));
                 indoor.SelectedItem = indoor.Items.Cast<DeviceUnit>().Single(u => u.Address.ToString() == "20.00.01");
-                Control<ComboBox>(view, "_uiLouverCombo").SelectedItem = "Left & Right";
-                Click(view, "_uiApplyButton_MouseClick", Control<Button>(view, "_uiApplyLouver"));
-                Control<ComboBox>(view, "_uiFanCombo").SelectedItem = "Mid";
-                Click(view, "_uiApplyButton_MouseClick", Control<Button>(view, "_uiApplyFan"));
-                Control<TextBox>(view, "_uiOutdoorEEVText").Text = "350";
-                Click(view, "_uiApplyButton_MouseClick", Control<Button>(view, "_uiApplyOutdoorEEV"));
             });
+            apply("Left & Right", "Mid", 350);
             Assert.True(WaitForEntity("20.00.01", "ENUM_in_louver_hl_swing", d => d.NumericValue == 2, 5000));
             Assert.True(WaitForEntity("20.00.01", "ENUM_in_fan_mode", d => d.NumericValue == 2, 5000));
             Refresh("10.00.00", 0x42F0);
             Assert.True(WaitForEntity("10.00.00", "VAR_out_eev_initial_pos", d => d.NumericValue == 350, 5000));
 
+            apply(OnUi(() => Control<ComboBox>(view, "_uiLouverCombo").Items[before[0]]), OnUi(() => Control<ComboBox>(view, "_uiFanCombo").Items[before[1]]), before[2]);
             OnUi(() => Click(view, "_uiButtonCancel_Click", null));
             Refresh("20.00.01", 0x40F0);
             Refresh("10.00.00", 0x40F0);
