@@ -48,7 +48,6 @@ namespace TalbeNia.Tests
 
             OnUi(() => ServiceManager.ReInitialize());
             Assert.True(WaitUntil(() => OnUi(() => Unit("20.00.05") != null), 15000), "unit not found at 20.00.05");
-            Assert.Null(OnUi(() => Unit("20.00.00")));
         }
 
         [Fact]

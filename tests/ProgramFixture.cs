@@ -11,6 +11,9 @@ using TalbeNia.Shared;
 using TalbeNia.Shared.NASA;
 using Xunit;
 
+// One program at a time: ServiceManager is static.
+[assembly: CollectionBehavior(DisableTestParallelization = true)]
+
 namespace TalbeNia.Tests
 {
     /// <summary>

@@ -170,23 +170,28 @@ namespace TalbeNia.Tests
         [Fact]
         public void UserCommandDialog_StepsWithinMinMaxAndOverEnumKeys()
         {
-            var info = new UserCommandInfo { Step = 0.5, Min = 24, Max = 25 };
-            using (var dialog = new UserCommandDialog(info, new DataEntity { NumericValue = 24.5 }))
+            // Forms are made on the program's UI thread: under Mono the first thread that makes a
+            // control is the one every posted call goes to.
+            ProgramFixture.OnUi(() =>
             {
-                Click(dialog, "_uiUpButton_Click", 3);
-                Assert.Equal(25, dialog.CurrentValue);
-                Click(dialog, "_uiDownButton_Click", 5);
-                Assert.Equal(24, dialog.CurrentValue);
-            }
+                var info = new UserCommandInfo { Step = 0.5, Min = 24, Max = 25 };
+                using (var dialog = new UserCommandDialog(info, new DataEntity { NumericValue = 24.5 }))
+                {
+                    Click(dialog, "_uiUpButton_Click", 3);
+                    Assert.Equal(25, dialog.CurrentValue);
+                    Click(dialog, "_uiDownButton_Click", 5);
+                    Assert.Equal(24, dialog.CurrentValue);
+                }
 
-            var items = new Dictionary<int, string> { { 0, "Auto" }, { 1, "Low" }, { 2, "Mid" } };
-            using (var dialog = new UserCommandDialog(new UserCommandInfo { EnumItems = items }, new DataEntity { NumericValue = 1 }))
-            {
-                Click(dialog, "_uiUpButton_Click", 2);
-                Assert.Equal(2, dialog.CurrentValue);
-                Click(dialog, "_uiDownButton_Click", 4);
-                Assert.Equal(0, dialog.CurrentValue);
-            }
+                var items = new Dictionary<int, string> { { 0, "Auto" }, { 1, "Low" }, { 2, "Mid" } };
+                using (var dialog = new UserCommandDialog(new UserCommandInfo { EnumItems = items }, new DataEntity { NumericValue = 1 }))
+                {
+                    Click(dialog, "_uiUpButton_Click", 2);
+                    Assert.Equal(2, dialog.CurrentValue);
+                    Click(dialog, "_uiDownButton_Click", 4);
+                    Assert.Equal(0, dialog.CurrentValue);
+                }
+            });
         }
 
         [Fact]
