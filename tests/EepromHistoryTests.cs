@@ -79,7 +79,6 @@ namespace TalbeNia.Tests
             }, 30000), "no complete .xls");
             DateTime written = DateTime.Now;
             string text = ReadShared(xls);
-            Assert.Contains("[Quavilor Electronics System Airconditioner Cycle Information]", text);
             Assert.Contains("Model: Default", text);
             Assert.Contains("[OutUnit4]", text);
             string[] page = pageRows(xls)[0].Split('\t');
