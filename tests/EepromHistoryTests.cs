@@ -87,8 +87,16 @@ namespace TalbeNia.Tests
             Assert.Equal("Normal", page[5]);
             Assert.InRange(double.Parse(page[19], System.Globalization.CultureInfo.InvariantCulture), 15.0, 30.0);
             Assert.Equal("-", page[5 + 53]);
-            Assert.StartsWith("ProtocolVersion=2\nModelName=Default\nStartDateStamp=",
-                ReadShared(Path.ChangeExtension(xls, "txt")).Replace("\r", ""));
+            string[] raw = ReadShared(Path.ChangeExtension(xls, "txt")).Replace("\r", "").Split('\n');
+            Assert.StartsWith("ProtocolVersion=2\nModelName=Default\nStartDateStamp=", string.Join("\n", raw));
+            // Then a line per frame received during the history, every fragment of 0x860B from the
+            // outdoor unit ([0, op, page, last page, fragment, last fragment]) the last one's included.
+            string[] frames = raw.Skip(4).Where(line => line.Length > 0).ToArray();
+            Assert.All(frames, line => Assert.Matches("^RCV/[0-9:.]+/\t32( [0-9A-F]{2})+$", line));
+            List<string[]> fragments = frames.Select(line => line.Split('\t')[1].Split(' '))
+                .Where(b => b.Length >= 24 && string.Join(".", b, 3, 3) == "10.00.00" && b[13] + b[14] == "860B").ToList();
+            Assert.Equal(30 * 13, fragments.Count);
+            Assert.Contains(fragments, b => b[17] == b[18] && b[19] == b[20]);
 
             // Handing the .xls to the desktop throws under Mono after both files are written:
             // the outdoor unit's values still come in.

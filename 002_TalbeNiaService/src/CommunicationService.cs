@@ -17,7 +17,8 @@ namespace Communicator.Service
     /// serial-to-network bridge. A thread of its own reads the port into the tokenizer, whose
     /// frames the parser turns into packets and entities. Replies are matched on that thread;
     /// entity and packet events go through the SynchronizationContext current when the port was
-    /// opened, or straight from the reader thread when there was none.
+    /// opened, or straight from the reader thread when there was none; so do the frames, each
+    /// before its packet.
     /// </summary>
     public class CommunicationService
     {
@@ -34,6 +35,7 @@ namespace Communicator.Service
 
         public event EventHandler<DataEntityEventArgs> EntityReceived;
         public event EventHandler<NPacketReceivedEventArgs> NasaPacketReceived;
+        public event EventHandler<BytesReceiveEventArgs> BytesReceived;
 
         private NPacketParser _parser = new NPacketParser();
         private NPacketTokenizer _tokenizer = new NPacketTokenizer();
@@ -49,8 +51,9 @@ namespace Communicator.Service
 
         public CommunicationService()
         {
-            _parser.PacketTokenizer = _tokenizer;
+            // Subscribed before the parser, so a frame's BytesReceived comes before its packet.
             _tokenizer.PacketReceived += new EventHandler<BytesReceiveEventArgs>(Tokenizer_PacketReceived);
+            _parser.PacketTokenizer = _tokenizer;
             _parser.NasaPacketReceived += new EventHandler<NPacketReceivedEventArgs>(Parser_NasaPacketReceived);
             _parser.EntityReceived += new EventHandler<DataEntityEventArgs>(Parser_EntityReceived);
 
@@ -271,6 +274,11 @@ namespace Communicator.Service
             SavedData savedData = _savedData;
             if (savedData != null)
                 savedData.Write(e);
+            Raise(() =>
+            {
+                if (BytesReceived != null)
+                    BytesReceived(this, e);
+            });
         }
 
         /// <summary>

@@ -50,6 +50,17 @@ namespace TalbeNia.Service
 			// Subscribes for the service's lifetime; packets are ignored unless a receive is in
 			// progress.
 			ServiceManager.CommunicationService.NasaPacketReceived +=new EventHandler<NPacketReceivedEventArgs>(CommunicationService_NasaPacketReceived);
+			ServiceManager.CommunicationService.BytesReceived += new EventHandler<BytesReceiveEventArgs>(CommunicationService_BytesReceived);
+		}
+
+		/// <summary>
+		/// Each frame comes before its packet, so the frame of the last fragment is written before
+		/// SaveEEPROMToExcel closes the files.
+		/// </summary>
+		private void CommunicationService_BytesReceived(object sender, BytesReceiveEventArgs e)
+		{
+			if (_isOnEepromReceiving)
+				_errorHistoryFileBackup.SaveRawdataToTxt(e);
 		}
 
 		private void CommunicationService_NasaPacketReceived(object sender, NPacketReceivedEventArgs e)
