@@ -72,9 +72,18 @@ namespace TalbeNia.Tests
         {
             Assert.True(WaitForEntity("10.00.00", "AutoCheck_SvcValve", e => true, 10000));
             Assert.True(WaitForEntity("20.00.01", "STR_ad_id_serial_number", e => true, 10000));
+            // The last report item the outdoor unit tells with its auto-inspect results.
+            Assert.True(WaitForEntity("10.00.00", "DipSwitch_K24", e => true, 10000));
             OnUi(() =>
             {
                 ReportDataService report = ServiceManager.ReportDataService;
+                bool? allReceived = null;
+                System.EventHandler<BoolEventArgs> received = (sender, e) => allReceived = e.Value;
+                report.AllReportDataReceived += received;
+                report.CheckAllReportDataReceived();
+                report.AllReportDataReceived -= received;
+                Assert.True(allReceived);
+                Assert.Equal(Unit("10.00.00").DataEntities["807"].NumericValue, report.GetCompCapacity());
                 ReportDataSet.OutdoorInfoTableRow outdoor = report.ReportDataSet.OutdoorInfoTable.Cast<ReportDataSet.OutdoorInfoTableRow>().Single();
                 Assert.Equal(Unit("10.00.00").DataEntities["STR_ad_id_serial_number"].TextValue, outdoor["SerialNumber"]);
                 Assert.Contains(report.ReportDataSet.IndoorInfoTable.Cast<DataRow>(),

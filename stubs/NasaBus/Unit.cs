@@ -18,7 +18,10 @@ namespace NasaBus
     {
         private static readonly ushort[] IndoorNotified = { 0x4000, 0x4001, 0x4006, 0x4011, 0x4201, 0x4203, 0x4205, 0x4206, 0x4217, 0x40BD, 0x4418 };
         private static readonly ushort[] OutdoorNotified = { 0x8206, 0x8208, 0x8204, 0x820A, 0x8238, 0x0202 };
-        private static readonly ushort[] InspectNotified = { 0x840B, 0x840C };
+        // The auto-inspect results and the report items: compressor capacity, serial checks 1..15
+        // (0x80A1..) and DIP switches K5..K24 (0x80C5..).
+        private static readonly ushort[] InspectNotified = new ushort[] { 0x840B, 0x840C, 0x8280 }
+            .Concat(Enumerable.Range(0x80A1, 15).Concat(Enumerable.Range(0x80C5, 20)).Select(n => (ushort)n)).ToArray();
         private static readonly ushort[] RemoteNotified = { 0x0202 };
 
         public readonly NAddress Address;
@@ -57,6 +60,10 @@ namespace NasaBus
                 0x40F0, 0, 0x42F0, 480, 0x8092, 0, 0x8202, 0x0A17, 0x8204, 250, 0x8206, 2200, 0x8208, 750,
                 0x820A, 650, 0x8238, 58, 0x840B, AutoInspect(3), 0x840C, AutoInspect(6, 11) };
             for (int i = 0; i < ints.Length; i += 2) u.Values[(ushort)ints[i]] = ints[i + 1];
+            // Serial checks OK (1), DIP switches K5..K24 on (1) or off (0), compressor capacity 28.
+            for (int n = 1; n <= 15; n++) u.Values[(ushort)(0x80A0 + n)] = 1;
+            for (int n = 5; n <= 24; n++) u.Values[(ushort)(0x80C0 + n)] = n % 3 == 0 ? 1 : 0;
+            u.Values[0x8280] = 28;
             // Inverter 1 / 2, fan 1 / 2 codes and dates, sub micom and hub micom DB codes.
             u.Structures[0x8601] = Bytes(0x91, 0x00, 0x12, 0x3A, 0x91, 0x00, 0x12, 0x3B, 0x24, 0x02, 0x10, 0x24, 0x02, 0x10,
                 0x91, 0x00, 0x45, 0x6A, 0x91, 0x00, 0x45, 0x6B, 0x23, 0x11, 0x02, 0x23, 0x11, 0x02,
