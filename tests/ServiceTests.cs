@@ -35,6 +35,11 @@ namespace TalbeNia.Tests
             Assert.True(WaitForEntity("10.00.00", "BoptID_CompCut", e => true, 10000));
             Assert.True(WaitForEntity("10.00.00", "SubMicomInfo", e => e.TextValue.StartsWith("DB"), 10000));
 
+            // The image gadget's total is bound to 20.00.00: it catches up with the whole sum once
+            // that unit tells its option code again.
+            GadgetEntity overlay = null;
+            OnUi(() => ServiceManager.DisplayService.Frames.OfType<GadgetFrame>().SelectMany(f => f.ChildGadgets).OfType<ImageGadget>().Single()
+                .GetValueEntity(new DisplayKEY(NAddress.Parse("20.00.00").Key, "#SUM_VAR_in_capacity_cool_absolute"), out overlay));
             Assert.True(WaitUntil(() => OnUi(() =>
             {
                 DataEntity room = Unit("20.00.00").DataEntities["VAR_in_temp_room_f"];
@@ -44,8 +49,9 @@ namespace TalbeNia.Tests
                     && Shown("20.00.00", "STR_ad_id_serial_number").ToString() == Unit("20.00.00").DataEntities["STR_ad_id_serial_number"].TextValue
                     && Equals(Shown("10.00.00", "#IndoorUnit").Value, 2.0)
                     && Equals(Shown("10.00.00", "#OutdoorUnit").Value, 1.0)
-                    && Equals(Shown("20.00.00", "#SUM_VAR_in_capacity_cool_absolute").Value, capacity);
-            }), 10000));
+                    && Equals(Shown("20.00.00", "#SUM_VAR_in_capacity_cool_absolute").Value, capacity)
+                    && Equals(overlay.Value, capacity);
+            }), 20000));
         }
 
         [Fact]

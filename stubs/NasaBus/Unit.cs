@@ -228,11 +228,12 @@ namespace NasaBus
         public NPacket Notification()
         {
             IEnumerable<ushort> numbers = RemoteNotified;
+            // Now and then an indoor unit tells its option code, the outdoor unit its serial number
+            // (a structure goes alone).
             if (Address.Class == NAddress.AddressClass.Indoor)
-                numbers = IndoorNotified;
+                numbers = ++_notifications % 40 == 0 ? new ushort[] { 0x0600 } : IndoorNotified;
             else if (Address.Class == NAddress.AddressClass.Outdoor)
                 numbers = ++_notifications % 5 == 0 ? OutdoorNotified.Concat(InspectNotified) : OutdoorNotified;
-            // Now and then the outdoor unit tells its serial number (a structure goes alone).
             if (Address.Class == NAddress.AddressClass.Outdoor && _notifications % 40 == 0)
                 numbers = new ushort[] { 0x0607 };
             return NewPacket(NAddress.SelfBroadCast, NPacketType.Normal, NDataType.Notification,
