@@ -1,8 +1,10 @@
 using System;
+using System.Linq;
 using System.Threading;
 using System.Windows.Forms;
 using TalbeNia.Service;
 using TalbeNia.Service.EEPROM;
+using TalbeNia.Shared;
 using TalbeNia.Shared.NASA;
 using TalbeNia.View;
 using Xunit;
@@ -93,6 +95,7 @@ namespace TalbeNia.Tests
             if (!closed)
                 OnUi(() => view.Close());
             Assert.True(closed, "view still open");
+            Assert.False(view.IsAddrChanged);
 
             int reinitialized = 0;
             ManualResetEvent finished = new ManualResetEvent(false);
@@ -118,6 +121,30 @@ namespace TalbeNia.Tests
 
             Assert.True(done, "AddressChangeFinished not raised");
             Assert.Equal(0, OnUi(() => reinitialized));
+
+            // OK pressed twice with a row edited (the unit that acks keeps its RMC address): the
+            // view ends the change once.
+            Func<DeviceUnit, bool> acking = u => u.Address.ToString() != "20.00.01" && u.DataEntities.ContainsKey("LVAR_ad_address_rmc");
+            Assert.True(WaitUntil(() => OnUi(() => ServiceManager.DeviceUnitService.Devices.Values.Any(acking)), 15000));
+            view = OnUi(() =>
+            {
+                RawDataView form = new RawDataView();
+                form.Show();
+                ((TabControl)form.Controls.Find("_uiTabControl", true)[0]).SelectedIndex = 1;
+                string address = ServiceManager.DeviceUnitService.Devices.Values.First(acking).Address.ToString();
+                ListViewItem row = ((ListView)form.Controls.Find("_uiRMCListView", true)[0]).Items.Cast<ListViewItem>().Single(i => i.Tag.ToString() == address);
+                row.SubItems[2].Tag = row.SubItems[1].Text;
+                row.SubItems[2].Text = row.SubItems[1].Text;
+                ServiceManager.ServiceStateChanged += onState;
+                Button ok = (Button)form.Controls.Find("_uiButtonRMCOK", true)[0];
+                ok.PerformClick();
+                ok.PerformClick();
+                return form;
+            });
+            Assert.True(WaitUntil(() => OnUi(() => reinitialized) > 0, 15000), "address change not finished");
+            System.Threading.Thread.Sleep(1000);
+            OnUi(() => ServiceManager.ServiceStateChanged -= onState);
+            Assert.Equal(1, OnUi(() => reinitialized));
         }
     }
 }

@@ -64,6 +64,8 @@ namespace TalbeNia.Tests
         [Fact]
         public void EnumGivesItsText_SignedVariableGoesThroughArithmetic()
         {
+            // The same tokenizer set again still gives each value once.
+            _parser.PacketTokenizer = _tokenizer;
             OpenGate();
             Feed(Frame("20.00.01", 0x4006, 2), Frame("20.00.01", 0x4201, 65486));
 

@@ -112,6 +112,15 @@ namespace TalbeNia.Tests
             EepromOutdoorDataTable table = Assert.Single(tables);
             Assert.Equal(60, table.Rows.Count);
             Assert.All(table.Rows.Cast<System.Data.DataRow>(), row => Assert.Equal("28", row["Capacity"]));
+
+            // A field with no value (0xFF) shows its own byte, whatever its neighbours hold.
+            byte[] page = Page();
+            page[8 + 16] = 0x2C;
+            page[8 + 17] = 0x01;
+            System.Data.DataRow first = new ErrorHistoryBackup().ExtractOutdoorTables(new List<byte[]> { page })[0].Rows[0];
+            Assert.Equal("30", first["LowPressure"]);
+            Assert.Equal("255", first["Discharge1"]);
+            Assert.Equal("255", first["Suction2"]);
         }
 
         [Fact]
@@ -132,7 +141,28 @@ namespace TalbeNia.Tests
             // (averaged, tenths of kgf/cm2 little-endian) as the unit recorded them.
             Assert.Equal(28, average[8 + 1]);
             Assert.InRange(average[8 + 14] + average[8 + 15] * 256, 150, 300);
+            // The blocks with no outdoor unit hold 0xFF on every page and keep it.
+            Assert.Equal(0xFF, average[52 + 18]);
             OnUi(() => ServiceManager.ReportDataService.RefAvgResult = previous);
+
+            // Six pages of one unit: the third current frequency (byte 13) 40 and 50, the outdoor
+            // temperature (byte 30, signed) -2 and 4 in turn.
+            List<byte[]> pages = Enumerable.Range(0, 6).Select(p =>
+            {
+                byte[] page = Page();
+                page[8 + 13] = (byte)(p % 2 == 0 ? 40 : 50);
+                page[8 + 30] = (byte)(p % 2 == 0 ? 0xFE : 4);
+                return page;
+            }).ToList();
+            byte[] reference = new ErrorHistoryBackup().CalculateRefAvgEepromData(pages);
+            Assert.Equal(45, reference[8 + 13]);
+            Assert.Equal(1, reference[8 + 30]);
+        }
+
+        /// <summary>A page with no value in any field.</summary>
+        private static byte[] Page()
+        {
+            return Enumerable.Repeat((byte)0xFF, 488).ToArray();
         }
 
         private static string ReadShared(string path)

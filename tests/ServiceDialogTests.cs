@@ -175,6 +175,17 @@ namespace TalbeNia.Tests
             Refresh("10.00.00", 0x42F0);
             Assert.True(WaitForEntity("10.00.00", "VAR_out_eev_initial_pos", d => d.NumericValue == 350, 5000));
 
+            // An empty EEV box is no value: nothing is sent and the unit keeps its position.
+            OnUi(() =>
+            {
+                Control<TextBox>(view, "_uiEEVText").Text = "";
+                Click(view, "_uiApplyButton_MouseClick", Control<Button>(view, "_uiApplyEEV"));
+                Control<TextBox>(view, "_uiOutdoorEEVText").Text = "";
+                Click(view, "_uiApplyButton_MouseClick", Control<Button>(view, "_uiApplyOutdoorEEV"));
+            });
+            Refresh("10.00.00", 0x42F0);
+            Assert.Equal(350, Value("10.00.00", "VAR_out_eev_initial_pos"));
+
             apply(OnUi(() => Control<ComboBox>(view, "_uiLouverCombo").Items[before[0]]), OnUi(() => Control<ComboBox>(view, "_uiFanCombo").Items[before[1]]), before[2]);
             OnUi(() => Click(view, "_uiButtonCancel_Click", null));
             Refresh("20.00.01", 0x40F0);

@@ -1,5 +1,8 @@
+using System;
 using System.Linq;
+using System.Reflection;
 using System.Windows.Forms;
+using TalbeNia.Service;
 using TalbeNia.View;
 using Xunit;
 using static TalbeNia.Tests.ProgramFixture;
@@ -53,6 +56,18 @@ namespace TalbeNia.Tests
                 Assert.Equal(2, Control<ListView>(rawData, "_uiView").Items.Count);
                 Assert.Equal(2, Control<ListView>(rawData, "_uiRMCListView").Items.Count);
                 rawData.Close();
+
+                // A closed dialog no longer listens to the services or the units.
+                object[] closed = { update, emptyRoom, rawData };
+                object[] sources = { ServiceManager.DeviceUpdateService, ServiceManager.DeviceUnitService, ServiceManager.CommunicationService };
+                foreach (object source in sources.Concat(ServiceManager.DeviceUnitService.Devices.Values))
+                    foreach (string name in new[] { "ProgressChanged", "DeviceAdded", "EntityReceived", "EntityUpdated" })
+                    {
+                        FieldInfo field = source.GetType().GetField(name, BindingFlags.Instance | BindingFlags.NonPublic);
+                        Delegate handlers = field == null ? null : (Delegate)field.GetValue(source);
+                        if (handlers != null)
+                            Assert.DoesNotContain(handlers.GetInvocationList(), d => closed.Contains(d.Target));
+                    }
             });
         }
     }

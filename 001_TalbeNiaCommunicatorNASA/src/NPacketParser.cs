@@ -40,9 +40,9 @@ namespace TalbeNia.Communicator.NASA
 			get { return _packetTokenizer; }
 			set
 			{
-				// The old tokenizer is unsubscribed only when a different one is assigned. This
-				// stops a second handler from being attached when the same instance is set again.
-				if (object.ReferenceEquals(_packetTokenizer, value) == false && _packetTokenizer != null)
+				// The old tokenizer is unsubscribed before the new one is subscribed, so the same
+				// instance set again keeps a single handler.
+				if (_packetTokenizer != null)
 					_packetTokenizer.PacketReceived -= new EventHandler<BytesReceiveEventArgs>(Event_PacketTokenizer_PacketReceived);
 
 				_packetTokenizer = value;
@@ -807,15 +807,16 @@ namespace TalbeNia.Communicator.NASA
                 if (operands.Current.InnerXml.Contains("addressvariable"))
                 {
                     valueOfAddress = GetAddressValue(operands, entity.NSenderAddress);
+                    valueOfOperand = null;
                 }
                 else
                 {
                     valueOfOperand = GetOperandValue(operands, entity.NSenderAddress);
                 }
 
-                // valueOfOperand is kept across loop passes. After one numeric operation, later
-                // address operations go through this numeric branch. A variable with no content is
-                // NaN, and every comparison with NaN is false.
+                // An address operation clears the numeric operands, so it goes to the address
+                // branch below. A variable with no content is NaN, and every comparison with NaN
+                // is false.
                 if (valueOfOperand != null)
                 {
                     if (operand == "Equal")

@@ -407,8 +407,7 @@ namespace TalbeNia.Service
         {
             #region
             // A sender is registered only while no device update is running. If an update is
-            // running and the sender is unknown, the dictionary lookup after this block finds no
-            // key and throws.
+            // running and the sender is unknown, its entity is dropped after this block.
             if (!HasDevice(e.DataEntity.NSenderAddress) && !ServiceManager.DeviceUpdateService.IsDeviceUpdating)
             {
                 CreateDeviceUnit(e.DataEntity);
@@ -479,9 +478,10 @@ namespace TalbeNia.Service
 
             }
             #endregion
-            // A sender seen during a device update and never registered has no entry here, so the
-            // indexer throws KeyNotFoundException.
-            DeviceUnit unit = _devices[e.DataEntity.NSenderAddress.Key];
+            // A sender seen during a device update and never registered has no entry here.
+            DeviceUnit unit;
+            if (!_devices.TryGetValue(e.DataEntity.NSenderAddress.Key, out unit))
+                return;
 
 
             // This check runs before UpdateDataEntity stores the entity, so only the first model

@@ -58,6 +58,18 @@ namespace TalbeNia.Service
             });
 
             _updateWorker.WorkerReportsProgress = true;
+
+            // A worker that throws ends the update here: the network is started again and the
+            // failure is shown as a failed download.
+            _updateWorker.RunWorkerCompleted += new RunWorkerCompletedEventHandler((sender, e) =>
+            {
+                if (e.Error == null)
+                    return;
+                NetworkStartAll();
+                IsDeviceUpdating = false;
+                if (ProgressChanged != null)
+                    ProgressChanged(this, new ProgressChangedEventArgs(-1, LocalText.GetInstance().GetAppText("DlgSWUpdate_FailDownload")));
+            });
         }
 
         public void Update(DeviceUpdateItemInfo[] targetAddressList, string filePath)
@@ -71,13 +83,16 @@ namespace TalbeNia.Service
 
         private void UpdateProc(object sender, DoWorkEventArgs e)
         {
-            Thread.CurrentThread.Name = "F/W update Proc";
+            // A pool thread keeps the name of an earlier update, and a name can be set only once.
+            if (Thread.CurrentThread.Name == null)
+                Thread.CurrentThread.Name = "F/W update Proc";
             IsDeviceUpdating = true;
             String errorMessage;
 
             #region TryNetworkStop
             if (!TryNetworkStop(out errorMessage))
             {
+                NetworkStartAll();
                 _updateWorker.ReportProgress(-2, errorMessage);
                 IsDeviceUpdating = false;
                 return;
@@ -87,6 +102,7 @@ namespace TalbeNia.Service
             #region TryResetWithRoleAssign
             if (!TryResetWithRoleAssign(out errorMessage))
             {
+                NetworkStartAll();
                 IsDeviceUpdating = false;
                 _updateWorker.ReportProgress(-2, errorMessage);
                 return;
@@ -108,6 +124,7 @@ namespace TalbeNia.Service
 
             if (_iswaitting)
             {
+                NetworkStartAll();
                 _updateWorker.ReportProgress(-1, LocalText.GetInstance().GetAppText("DlgSWUpdate_FailDownload"));
                 IsDeviceUpdating = false;
                 return;
@@ -117,6 +134,7 @@ namespace TalbeNia.Service
             #region TryAssignDirection
             if (!TryAssignDirection(false, out errorMessage))
             {
+                NetworkStartAll();
                 _updateWorker.ReportProgress(-2, LocalText.GetInstance().GetAppText("DlgSWUpdate_FailDownload"));
                 IsDeviceUpdating = false;
                 return;
@@ -186,6 +204,7 @@ namespace TalbeNia.Service
             #region TryAssignDirection
             if (!TryAssignDirection(true, out errorMessage))
             {
+                NetworkStartAll();
                 _updateWorker.ReportProgress(-2, LocalText.GetInstance().GetAppText("DlgSWUpdate_FailDownload"));
                 IsDeviceUpdating = false;
                 return;
@@ -235,6 +254,7 @@ namespace TalbeNia.Service
             #region TryResetDownloadEnd
             if (!TryResetDownloadEnd(out errorMessage))
             {
+                NetworkStartAll();
                 _updateWorker.ReportProgress(-2, LocalText.GetInstance().GetAppText("DlgSWUpdate_FailDownload"));
                 IsDeviceUpdating = false;
                 return;
@@ -252,6 +272,17 @@ namespace TalbeNia.Service
             IsDeviceUpdating = false;
             _updateWorker.ReportProgress(100, LocalText.GetInstance().GetAppText("DlgSWUpdate_NetworkRestart"));
             #endregion
+        }
+
+        /// <summary>
+        /// Starts every network layer again after an update that stopped it was abandoned.
+        /// </summary>
+        private void NetworkStartAll()
+        {
+            ServiceManager.CommunicationService.NetworkStart(NetworkLayer.LocalLayer);
+            ServiceManager.CommunicationService.NetworkStart(NetworkLayer.ModuleLayer);
+            ServiceManager.CommunicationService.NetworkStart(NetworkLayer.SetLayer);
+            ServiceManager.CommunicationService.NetworkStart(NetworkLayer.ControlLayer);
         }
 
         private Boolean TryNetworkStop(out String errorMessage)

@@ -1572,11 +1572,11 @@ namespace TalbeNia.Service
             int _number;
             string[] datas = new string[53];
 
-            // Only 52 raw bytes are copied, so datas[52] stays null when byte 43 is 0xFF. The copy
-            // reads up to offset + 51, past this 44-byte block, into the next one.
-            for (int i = 0; i < 52; i++)
+            // Each column takes its own raw byte: from datas[16] on the column is two behind its
+            // byte (the two 16-bit values take one column each), and datas[52] is byte 43.
+            for (int i = 0; i < 53; i++)
             {
-                datas[i] = thisPage[offset + i].ToString();
+                datas[i] = thisPage[offset + (i < 16 ? i : i < 38 ? i + 2 : 43)].ToString();
             }
             string operationMode;
             switch ((int)thisPage[offset])
@@ -2014,7 +2014,7 @@ namespace TalbeNia.Service
         /// Builds one 488-byte reference page from a list of pages. Index 5 must exist, so at least
         /// six pages are needed or an index exception is thrown. Each page must hold at least 184
         /// bytes. For each byte field, pages holding 0xFF are left out of the average; if every
-        /// page holds 0xFF there, the divisor is zero and a DivideByZeroException is thrown.
+        /// page holds 0xFF there, the field stays 0xFF (no value).
         /// </summary>
         public byte[] CalculateRefAvgEepromData(List<byte[]> _eepromData)
         {
@@ -2032,8 +2032,8 @@ namespace TalbeNia.Service
 
 
             // 냉동기 실행 후경과 시간은 EEPROM 5페이지 Fix값 입력
-            result[0] = _eepromData[0][0];
-            result[1] = _eepromData[0][1];
+            result[0] = _eepromData[5][0];
+            result[1] = _eepromData[5][1];
             for (int i = 2; i < 8; i++)
             {
                 result[i] = _eepromData[5][i];
@@ -2060,7 +2060,7 @@ namespace TalbeNia.Service
                 result[offset + 4] = _eepromData[5][offset + 4];
 
 
-                for (int i = 5; i < 13; i++)
+                for (int i = 5; i < 14; i++)
                 {
                     int count = 0, _innerDataCount = 0, avg_value;
                     for (int j = 0; j < _eepromData.Count; j++)
@@ -2078,16 +2078,14 @@ namespace TalbeNia.Service
                     // This is integer division, so the average is truncated. For example, the
                     // values 10, 11 and 0xFF give 21 / (3 - 1) = 10. The cast to byte keeps only
                     // the low 8 bits.
-                    avg_value = count / (_eepromData.Count - _innerDataCount);
+                    avg_value = _eepromData.Count == _innerDataCount ? 0xFF : count / (_eepromData.Count - _innerDataCount);
                     result[offset + i] = (byte)avg_value;
                 }
 
                 for (int k = 0; k < _eepromData.Count; k++)
                 {
-                    // Unlike the Excel writer, this check drops a pair when either byte is 0xFF,
-                    // not only when both are. A valid reading such as 0x00FF is therefore left out
-                    // of the average.
-                    if (_eepromData[k][offset + 14] != 0xFF && _eepromData[k][offset + 15] != 0xFF)
+                    // As in the Excel writer, a pair is left out only when both bytes are 0xFF.
+                    if (_eepromData[k][offset + 14] != 0xFF || _eepromData[k][offset + 15] != 0xFF)
                     {
                         _temp1 += _eepromData[k][offset + 14] + _eepromData[k][offset + 15] * 256;
                     }
@@ -2099,13 +2097,13 @@ namespace TalbeNia.Service
 
                 // The 16-bit average is stored little-endian, to match how it is read elsewhere.
                 // For example, 1234 is stored as the bytes 0xD2 and 0x04.
-                _avg1 = _temp1 / (_eepromData.Count - _dCount1);
+                _avg1 = _eepromData.Count == _dCount1 ? 0xFFFF : _temp1 / (_eepromData.Count - _dCount1);
                 result[offset + 14] = (byte)(_avg1 & 0xFF);
                 result[offset + 15] = (byte)(_avg1 >> 8);
 
                 for (int k = 0; k < _eepromData.Count; k++)
                 {
-                    if (_eepromData[k][offset + 16] != 0xFF && _eepromData[k][offset + 17] != 0xFF)
+                    if (_eepromData[k][offset + 16] != 0xFF || _eepromData[k][offset + 17] != 0xFF)
                     {
                         _temp2 += _eepromData[k][offset + 16] + _eepromData[k][offset + 17] * 256;
                     }
@@ -2115,13 +2113,12 @@ namespace TalbeNia.Service
                     }
                 }
 
-                _avg2 = _temp2 / (_eepromData.Count - _dCount2);
+                _avg2 = _eepromData.Count == _dCount2 ? 0xFFFF : _temp2 / (_eepromData.Count - _dCount2);
                 result[offset + 16] = (byte)(_avg2 & 0xFF);
                 result[offset + 17] = (byte)(_avg2 >> 8);
 
-                // Fields that are signed elsewhere (offsets 30–35 and 43) are averaged here as
-                // unsigned bytes. A mix of negative and positive readings then averages to a wrong
-                // value.
+                // Fields that are signed elsewhere (offsets 30–35 and 43) are averaged as signed
+                // bytes, and the average is stored back in two's complement.
                 for (int i = 18; i < 40; i++)
                 {
                     int count = 0, _innerDataCount = 0, avg_value;
@@ -2129,7 +2126,7 @@ namespace TalbeNia.Service
                     {
                         if (_eepromData[j][offset + i] != 0xFF)
                         {
-                            count += _eepromData[j][offset + i];
+                            count += i >= 30 && i <= 35 ? (sbyte)_eepromData[j][offset + i] : (int)_eepromData[j][offset + i];
                         }
                         else
                         {
@@ -2137,7 +2134,7 @@ namespace TalbeNia.Service
                         }
 
                     }
-                    avg_value = count / (_eepromData.Count - _innerDataCount);
+                    avg_value = _eepromData.Count == _innerDataCount ? 0xFF : count / (_eepromData.Count - _innerDataCount);
                     result[offset + i] = (byte)avg_value;
                 }
                 // The three flag bytes are copied from page 5, since averaging bit masks would
@@ -2151,14 +2148,14 @@ namespace TalbeNia.Service
                 {
                     if (_eepromData[k][offset + 43] != 0xFF)
                     {
-                        _temp3 += _eepromData[k][offset + 43];
+                        _temp3 += (sbyte)_eepromData[k][offset + 43];
                     }
                     else
                     {
                         _dCount3++;
                     }
                 }
-                result[offset + 43] = (byte)(_temp3 / (_eepromData.Count - _dCount3));
+                result[offset + 43] = (byte)(_eepromData.Count == _dCount3 ? 0xFF : _temp3 / (_eepromData.Count - _dCount3));
                 offset += 44;
             }
 

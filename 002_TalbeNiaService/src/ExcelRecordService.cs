@@ -49,6 +49,7 @@ namespace TalbeNia.Service
 		private int _timerLoopCount = 0;
 		private int _saveCount = 5;
 		private int _newFileCount = 5;
+		private int _interval = 0;
 		#endregion
 
 		#region Constructor
@@ -104,8 +105,8 @@ namespace TalbeNia.Service
 			// 타이머 이벤트
 			_timer = new Timer();
             // The interval is configured in seconds and converted to milliseconds, so 2.5 becomes
-            // 2500.
-            _timer.Interval = (int)(ServiceManager.ConfigService.GetExcelRecordInterval() * 1000);
+            // 2500; one set through Interval stands instead.
+            _timer.Interval = _interval > 0 ? _interval * 1000 : (int)(ServiceManager.ConfigService.GetExcelRecordInterval() * 1000);
 			_timer.Tick += new EventHandler(_winTimer_Tick);
 			_timer.Start();
 		}
@@ -395,7 +396,9 @@ namespace TalbeNia.Service
 		{
 			set
 			{
-				// The value is in seconds, converted here to timer milliseconds.
+				// The value is in seconds, converted here to timer milliseconds; it is kept for the
+				// timer that a later start makes.
+				_interval = value;
 				_timer.Interval = value * 1000;
 			}
 		}

@@ -184,16 +184,18 @@ namespace TalbeNia.View
             _uiDeviceTypeCombo.Enabled = false;
 
 
-            for (int i = 0; i < updateItemInfo.Count; i++)
+            for (int i = 0, end = updateItemInfo.Count; i < end; i++)
             {
                 // Outdoor units with SetAddress 0 are moved to the end of the array handed to the
-                // service. Removing at i and appending keeps Count unchanged, so the loop still
-                // ends.
+                // service, in their order. The entry that moves up into slot i is looked at next,
+                // and the moved ones at the end are not looked at again.
                 if (updateItemInfo[i].Address.Class == NAddress.AddressClass.Outdoor && updateItemInfo[i].Address.SetAddress == 0)
                 {
                     DeviceUpdateItemInfo tempInfo = updateItemInfo[i];
                     updateItemInfo.RemoveAt(i);
                     updateItemInfo.Add(tempInfo);
+                    i--;
+                    end--;
                 }
             }
 
@@ -456,6 +458,16 @@ namespace TalbeNia.View
                 MessageBox.Show(LocalText.GetInstance().GetDomainText("MSGDeviceUpdating"), "Warning", MessageBoxButtons.OK, MessageBoxIcon.Warning);
                 e.Cancel = true;
             }
+        }
+
+        /// <summary>
+        /// Once closed, the dialog stops listening to the shared services.
+        /// </summary>
+        protected override void OnFormClosed(FormClosedEventArgs e)
+        {
+            ServiceManager.DeviceUpdateService.ProgressChanged -= new ProgressChangedEventHandler(DeviceUpdateService_ProgressChanged);
+            ServiceManager.DeviceUnitService.DeviceAdded -= new EventHandler<DeviceAddedEventArgs>(DeviceUnitService_DeviceAdded);
+            base.OnFormClosed(e);
         }
 
         protected override void Dispose(bool disposing)

@@ -476,6 +476,17 @@ namespace TalbeNia.View
             this.groupBox4.Enabled = true;
         }
 
+        /// <summary>
+        /// Once closed, the dialog stops listening for new units and for their values.
+        /// </summary>
+        protected override void OnFormClosed(FormClosedEventArgs e)
+        {
+            ServiceManager.DeviceUnitService.DeviceAdded -= new EventHandler<DeviceAddedEventArgs>(DeviceUnitService_DeviceAdded);
+            foreach (DeviceUnit device in _foundOutdoorUnits.Values)
+                device.EntityUpdated -= new EventHandler<DataEntityEventArgs>(DeviceEntityUpdated);
+            base.OnFormClosed(e);
+        }
+
         protected override void Dispose(bool disposing)
         {
             if (disposing && (components != null))

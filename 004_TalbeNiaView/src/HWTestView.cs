@@ -255,9 +255,9 @@ namespace TalbeNia.View
             }
             else if (currentSelectedButton == this._uiApplyEEV)
             {
-                // int.Parse throws FormatException on empty or non-numeric text. This branch
-                // assigns no packet.
-                int eevValue = int.Parse(this._uiEEVText.Text);
+                // Empty or non-numeric text is not a value. This branch assigns no packet.
+                int eevValue;
+                int.TryParse(this._uiEEVText.Text, out eevValue);
                 
             }
             else if (currentSelectedButton == this._uiApplyOutdoorEEV)
@@ -269,10 +269,12 @@ namespace TalbeNia.View
                 {
                     return;
                 }
-                // int.Parse throws FormatException on empty or non-numeric text and
-                // OverflowException outside the Int32 range. Nothing in this handler catches
-                // either exception.
-                int eevValue = int.Parse(this._uiOutdoorEEVText.Text);
+                // Empty, non-numeric or out-of-range text is not a value, and nothing is sent.
+                int eevValue;
+                if (!int.TryParse(this._uiOutdoorEEVText.Text, out eevValue))
+                {
+                    return;
+                }
                 // Sends the typed value as an Enum setting to the selected outdoor unit's address,
                 // not to the indoor selection.
                 packet= NPacket.Create(outdoorUnit.Address, NPacketType.Setting, NDataType.Enum, (UInt16)NAddress.InstansNumber.HWInfoEXVInitialPosLSTHI, eevValue);

@@ -221,7 +221,8 @@ namespace TalbeNia.View
         private void _uiButtonOK_Click(object sender, EventArgs e)
         {
             // Subscribed before any task is pushed, so the finish notification cannot arrive
-            // unhandled.
+            // unhandled; removed first, so a second OK does not subscribe it twice.
+            ServiceManager.EEPROMWriteService.AddressChangeFinished -= new EventHandler(EEPROMWriteService_AddressChangeFinished);
             ServiceManager.EEPROMWriteService.AddressChangeFinished +=new EventHandler(EEPROMWriteService_AddressChangeFinished);
             
             foreach(ListViewItem item in _uiView.Items)
@@ -299,6 +300,16 @@ namespace TalbeNia.View
             this.Close();
         }
 
+        /// <summary>
+        /// However the view closes, it stops listening for new units and entities.
+        /// </summary>
+        protected override void OnFormClosed(FormClosedEventArgs e)
+        {
+            ServiceManager.DeviceUnitService.DeviceAdded -= new EventHandler<DeviceAddedEventArgs>(DeviceUnitService_DeviceAdded);
+            ServiceManager.CommunicationService.EntityReceived -= new EventHandler<DataEntityEventArgs>(DeviceUnitService_DeviceAdded);
+            base.OnFormClosed(e);
+        }
+
         private void _uiButtonRMCCancel_Click(object sender, EventArgs e)
         {
             ServiceManager.DeviceUnitService.DeviceAdded -= new EventHandler<DeviceAddedEventArgs>(DeviceUnitService_DeviceAdded);
@@ -308,6 +319,7 @@ namespace TalbeNia.View
 
         private void _uiButtonRMCOK_Click(object sender, EventArgs e)
         {
+            ServiceManager.EEPROMWriteService.AddressChangeFinished -= new EventHandler(EEPROMWriteService_AddressChangeFinished);
             ServiceManager.EEPROMWriteService.AddressChangeFinished += new EventHandler(EEPROMWriteService_AddressChangeFinished);
 
             foreach (ListViewItem item in _uiRMCListView.Items)
@@ -316,8 +328,7 @@ namespace TalbeNia.View
                 {
                     NAddress currAddr = (NAddress)item.Tag;
 
-                    // Rows the technician never edited still show "-" and get no task, but they
-                    // still set IsAddrChanged.
+                    // Rows the technician never edited still show "-" and get no task.
                     if (item.SubItems[2].Text != "-")
                     {
                         msgSent = true;
@@ -327,8 +338,8 @@ namespace TalbeNia.View
                         task.IsRMCAddressChangeTask = true;
                         task.NotifyMessageSending += new EventHandler<NotifyMessageEventArgs>(task_NotifyMessageSending);
                         ServiceManager.EEPROMWriteService.PushTask(task);
+                        this.IsAddrChanged = true;
                     }
-                    this.IsAddrChanged = true;
                 }
             }
             ServiceManager.DeviceUnitService.DeviceAdded -= new EventHandler<DeviceAddedEventArgs>(DeviceUnitService_DeviceAdded);

@@ -61,12 +61,10 @@ namespace NasaBus
         public List<byte[]> Pages(int operation)
         {
             int count = operation == 1 ? 30 : operation == 2 ? 60 : 6;
-            // The refrigerant cycle's pages are averaged field by field, with 0xFF left out: the
-            // outdoor blocks with no unit are zero there, so no field is 0xFF on every page.
-            return _ring.Skip(Math.Max(0, _ring.Count - count)).Select(s => Encode(s, operation == 3)).ToList();
+            return _ring.Skip(Math.Max(0, _ring.Count - count)).Select(Encode).ToList();
         }
 
-        private static byte[] Encode(Snapshot snapshot, bool zeroSpareOutdoor)
+        private static byte[] Encode(Snapshot snapshot)
         {
             byte[] page = Enumerable.Repeat((byte)0xFF, PageSize).ToArray();
             List<UnitRecord> outdoor = snapshot.Units.Where(u => u.Class == NAddress.AddressClass.Outdoor).OrderBy(u => u.SetAddress).ToList();
@@ -87,8 +85,6 @@ namespace NasaBus
                 int offset = OutdoorStart + i * OutdoorSize;
                 if (i < outdoor.Count)
                     EncodeOutdoor(page, offset, outdoor[i], heat && !cool);
-                else if (zeroSpareOutdoor)
-                    Array.Clear(page, offset, OutdoorSize);
             }
 
             foreach (UnitRecord u in indoor.Where(u => u.SetAddress < 64))

@@ -74,7 +74,9 @@ namespace TalbeNia.Shared.Gadget
             string imgFilePath = _parser.CurrentNavigator.GetAttribute("ImgPath", "");
             if (imgFilePath != string.Empty && File.Exists(imgFilePath))
             {
-                _image = Image.FromFile(imgFilePath);
+                // A copy is kept, so the file is released at once.
+                using (Image fileImage = Image.FromFile(imgFilePath))
+                    _image = new Bitmap(fileImage);
             }
 
             XPathNodeIterator iterator = _parser.Select("./ns:Factor");
