@@ -50,6 +50,16 @@ namespace TalbeNia.Tests
 
             OnUi(() => ServiceManager.ReInitialize());
             Assert.True(WaitUntil(() => OnUi(() => Unit("20.00.05") != null), 15000), "unit not found at 20.00.05");
+            Assert.True(DiscoveryEnds(), "discovery did not end");
+        }
+
+        /// <summary>
+        /// A ReInitialize's discovery ends with the tracking-state read; waiting for it keeps its
+        /// requests from reaching the program that a later fixture starts.
+        /// </summary>
+        private static bool DiscoveryEnds()
+        {
+            return WaitUntil(() => OnUi(() => ServiceManager.DeviceUnitService.Devices.Values.Any(u => u.DataEntities.ContainsKey("ENUM_NM_network_tracking_state"))), 15000);
         }
 
         [Fact]
@@ -142,7 +152,7 @@ namespace TalbeNia.Tests
                 return form;
             });
             Assert.True(WaitUntil(() => OnUi(() => reinitialized) > 0, 15000), "address change not finished");
-            System.Threading.Thread.Sleep(1000);
+            Assert.True(DiscoveryEnds(), "discovery did not end");
             OnUi(() => ServiceManager.ServiceStateChanged -= onState);
             Assert.Equal(1, OnUi(() => reinitialized));
         }
