@@ -265,17 +265,14 @@ namespace TalbeNia.Service
             // The wait lets the reset units come back up before each network layer is started
             // again.
             Thread.Sleep(3000);
-            ServiceManager.CommunicationService.NetworkStart(NetworkLayer.LocalLayer);
-            ServiceManager.CommunicationService.NetworkStart(NetworkLayer.ModuleLayer);
-            ServiceManager.CommunicationService.NetworkStart(NetworkLayer.SetLayer);
-            ServiceManager.CommunicationService.NetworkStart(NetworkLayer.ControlLayer);
+            NetworkStartAll();
             IsDeviceUpdating = false;
             _updateWorker.ReportProgress(100, LocalText.GetInstance().GetAppText("DlgSWUpdate_NetworkRestart"));
             #endregion
         }
 
         /// <summary>
-        /// Starts every network layer again after an update that stopped it was abandoned.
+        /// Starts every network layer again, after an update that stopped it ends or is abandoned.
         /// </summary>
         private void NetworkStartAll()
         {
