@@ -17,10 +17,10 @@ namespace TalbeNia.Communicator.NASA
             string outputCode = "1";
             for (int i = 0; i <= 9; i++)
             {
-                int x = structure[i] >> 4;
-                int y = structure[i] & 0x0F;
-                outputCode += x.ToString("X");
-                outputCode += y.ToString("X");
+                int highNibble = structure[i] >> 4;
+                int lowNibble = structure[i] & 0x0F;
+                outputCode += highNibble.ToString("X");
+                outputCode += lowNibble.ToString("X");
             }
             return outputCode;
         }

@@ -100,11 +100,11 @@ namespace TalbeNia.Communicator.NASA
             //변수 정보를 읽어들임
             Variables.ParseRule(rootNavigator.Select("/ns:NasaProtocol/ns:VariableList", _namespaceManager));
 
-            XPathNodeIterator iter3 = rootNavigator.Select("/ns:NasaProtocol/ns:MappingTable", _namespaceManager);
+            XPathNodeIterator mappingTableIterator = rootNavigator.Select("/ns:NasaProtocol/ns:MappingTable", _namespaceManager);
             // The MappingTable is optional and stays null when it is absent.
-            if(iter3.Count > 0)
+            if(mappingTableIterator.Count > 0)
             {
-                _mappingTable = new MappingTable(iter3);
+                _mappingTable = new MappingTable(mappingTableIterator);
             }
             else
             {
@@ -228,10 +228,8 @@ namespace TalbeNia.Communicator.NASA
         {
             if (operand.Name == "Value")
             {
-                string retValue;
                 string type = operand.GetAttribute("Type", "");
-                retValue = operand.Value;
-                return retValue;
+                return operand.Value;
             }
             else if (operand.Name == "Variable")
             {
@@ -242,11 +240,11 @@ namespace TalbeNia.Communicator.NASA
                 // the given address, and if nothing is found an empty string is returned.
                 if (!varContent.IsGlobal)
                 {
-                    VariableContent tempVar = Variables.GetContent(varName, address);
+                    VariableContent addressContent = Variables.GetContent(varName, address);
 
-                    if (tempVar != null)
+                    if (addressContent != null)
                     {
-                        return tempVar.Data;
+                        return addressContent.Data;
                     }
                 }
                 else
@@ -298,13 +296,13 @@ namespace TalbeNia.Communicator.NASA
             // The three code bytes give six hex digits. The first five are read as a hex number
             // and written in decimal, zero-padded to five places, and the sixth digit is kept as a
             // suffix. Example: bytes 01 23 4A give "01234" = 4660, so the result is "04660A".
-            string code1 = thisMessage.Structure[infoDigits[1]].ToString("X2") + thisMessage.Structure[infoDigits[2]].ToString("X2") + thisMessage.Structure[infoDigits[3]].ToString("X2");
+            string hexCode = thisMessage.Structure[infoDigits[1]].ToString("X2") + thisMessage.Structure[infoDigits[2]].ToString("X2") + thisMessage.Structure[infoDigits[3]].ToString("X2");
 
-            string postscript = code1.Substring(5, 1);
-            code1 = code1.Substring(0, 5);
+            string postscript = hexCode.Substring(5, 1);
+            hexCode = hexCode.Substring(0, 5);
 
 
-            int number = System.Convert.ToInt32(code1, 16);
+            int number = System.Convert.ToInt32(hexCode, 16);
 
             string zeros = "";
 
@@ -367,7 +365,7 @@ namespace TalbeNia.Communicator.NASA
                 entity.ID = parsingRuleNavigator.GetAttribute("ProtocolID", "");
                 entity.Unit = GetUnit(parsingRuleNavigator);
 
-                List<DataEntity> resultEntity = new List<DataEntity>();
+                List<DataEntity> resultEntities = new List<DataEntity>();
                 XPathNodeIterator childElements = parsingRuleNavigator.SelectChildren(XPathNodeType.Element);
 
                 // Child elements are handled in document order. A failing Condition clears only
@@ -381,19 +379,19 @@ namespace TalbeNia.Communicator.NASA
                             entity.NumericValue = thisMessage.MsgValue;
                             entity.TextValue = this.GetEnumString(element, thisMessage.MsgValue);
 
-                            resultEntity.Add(entity);
+                            resultEntities.Add(entity);
                             break;
                         case "Variable":
                             ProcessVariableElement(thisMessage, parsingRuleNavigator, entity, element);
-                            resultEntity.Add(entity);
+                            resultEntities.Add(entity);
                             break;
                         case "Structure":
-                            ProcessStructureElemenet(thisMessage, parsingRuleNavigator, entity, element, resultEntity);
+                            ProcessStructureElemenet(thisMessage, parsingRuleNavigator, entity, element, resultEntities);
                             break;
                         case "Condition":
                             if (!ProcessConditionElement(element, entity, thisMessage))
                             {
-                                resultEntity.Clear();
+                                resultEntities.Clear();
                             }
                             break;
                     }
@@ -402,7 +400,7 @@ namespace TalbeNia.Communicator.NASA
                 // results. A Condition that replaced the ID or value changes what is stored here.
                 Variables.UpdateValue(entity, assignIterator);
 
-                foreach (DataEntity res in resultEntity)
+                foreach (DataEntity res in resultEntities)
                 {
                     res.TimeStamp = timeStamp;
 
@@ -418,12 +416,12 @@ namespace TalbeNia.Communicator.NASA
                 // throws and is caught below.
                 if (entity.ID == "VAR_out_sensor_highpress" || entity.ID == "VAR_out_sensor_lowpress")
                 {
-                    DataEntity retDataEntity = new DataEntity();
+                    DataEntity saturatedTempEntity = new DataEntity();
 
                     if (entity.ID == "VAR_out_sensor_highpress")
-                        retDataEntity.ID = "Saturated T_Pd";
+                        saturatedTempEntity.ID = "Saturated T_Pd";
                     else
-                        retDataEntity.ID = "Saturated T_Ps";
+                        saturatedTempEntity.ID = "Saturated T_Ps";
 
                     string val = _mappingTable.GetValue("SaturatedPressTempMap", entity.NumericValue.ToString());
 
@@ -431,14 +429,14 @@ namespace TalbeNia.Communicator.NASA
 
                     if(double.TryParse(val,  System.Globalization.NumberStyles.Any, System.Globalization.NumberFormatInfo.InvariantInfo, out dVal))
                     {
-                        retDataEntity.NumericValue = dVal;
-                        retDataEntity.NSenderAddress = entity.NSenderAddress;
-                        retDataEntity.NDestAddress = entity.NDestAddress;
-                        retDataEntity.Unit = MeasureType.Temperature;
-                        retDataEntity.TimeStamp = timeStamp;
+                        saturatedTempEntity.NumericValue = dVal;
+                        saturatedTempEntity.NSenderAddress = entity.NSenderAddress;
+                        saturatedTempEntity.NDestAddress = entity.NDestAddress;
+                        saturatedTempEntity.Unit = MeasureType.Temperature;
+                        saturatedTempEntity.TimeStamp = timeStamp;
                         if (EntityReceived != null)
                         {
-                            EntityReceived(this, new DataEntityEventArgs(retDataEntity));
+                            EntityReceived(this, new DataEntityEventArgs(saturatedTempEntity));
                         }
                     }
 
@@ -489,12 +487,12 @@ namespace TalbeNia.Communicator.NASA
                         // The derived entities are clones, so they keep the sender, destination
                         // and time of the basic option. Each one overrides ID, value, text and
                         // unit.
-                        DataEntity entity2 = entity.Clone();
-                        entity2.ID = "ENUM_in_chassis_size";
-                        entity2.NumericValue = in_chassis_size;
-                        entity2.TextValue = "";
-                        entity2.Unit = MeasureType.No;
-                        resultEntities.Add(entity2);
+                        DataEntity chassisSizeEntity = entity.Clone();
+                        chassisSizeEntity.ID = "ENUM_in_chassis_size";
+                        chassisSizeEntity.NumericValue = in_chassis_size;
+                        chassisSizeEntity.TextValue = "";
+                        chassisSizeEntity.Unit = MeasureType.No;
+                        resultEntities.Add(chassisSizeEntity);
 
                         // Cooling capacity is built from the low nibble of byte 5 followed by the
                         // high nibble of byte 6, in tenths. Heating capacity is the low nibble of
@@ -526,27 +524,27 @@ namespace TalbeNia.Communicator.NASA
 
                         }
 
-                        DataEntity entity4 = entity.Clone();
-                        entity4.ID = "VAR_in_capacity_cool_absolute";
-                        entity4.NumericValue = capa_cool;
-                        entity4.TextValue = "";
-                        entity4.Unit = MeasureType.No;
-                        resultEntities.Add(entity4);
+                        DataEntity capacityCoolEntity = entity.Clone();
+                        capacityCoolEntity.ID = "VAR_in_capacity_cool_absolute";
+                        capacityCoolEntity.NumericValue = capa_cool;
+                        capacityCoolEntity.TextValue = "";
+                        capacityCoolEntity.Unit = MeasureType.No;
+                        resultEntities.Add(capacityCoolEntity);
 
-                        DataEntity entity5 = entity.Clone();
-                        entity5.ID = "VAR_in_capacity_heat_absolute";
-                        entity5.NumericValue = capa_heat;
-                        entity5.TextValue = "";
-                        entity5.Unit = MeasureType.No;
-                        resultEntities.Add(entity5);
+                        DataEntity capacityHeatEntity = entity.Clone();
+                        capacityHeatEntity.ID = "VAR_in_capacity_heat_absolute";
+                        capacityHeatEntity.NumericValue = capa_heat;
+                        capacityHeatEntity.TextValue = "";
+                        capacityHeatEntity.Unit = MeasureType.No;
+                        resultEntities.Add(capacityHeatEntity);
 
                         int in_fan_type = thisMessage.Structure[2] & 0x0F;
-                        DataEntity entity6 = entity.Clone();
-                        entity6.ID = "ENUM_in_fan_type";
-                        entity6.NumericValue = in_fan_type;
-                        entity6.TextValue = "";
-                        entity6.Unit = MeasureType.No;
-                        resultEntities.Add(entity6);
+                        DataEntity fanTypeEntity = entity.Clone();
+                        fanTypeEntity.ID = "ENUM_in_fan_type";
+                        fanTypeEntity.NumericValue = in_fan_type;
+                        fanTypeEntity.TextValue = "";
+                        fanTypeEntity.Unit = MeasureType.No;
+                        resultEntities.Add(fanTypeEntity);
 
                         // The refrigerant ID packs nibbles into one number. Bits 16-19 hold the
                         // low nibble of byte 0, bits 12-15 the fan type, bits 8-11 the low nibble
@@ -554,12 +552,12 @@ namespace TalbeNia.Communicator.NASA
                         // bits 0-3 the chassis size.
                         int in_refrigerant_id = ((thisMessage.Structure[0] & 0x0F) << 16) + (in_fan_type << 12)
                             + ((thisMessage.Structure[5] & 0x0F) << 8) + (thisMessage.Structure[6] & 0xF0) + in_chassis_size;
-                        DataEntity entity8 = entity.Clone();
-                        entity8.ID = "VAR_in_refrigerant_id";
-                        entity8.NumericValue = in_refrigerant_id;
-                        entity8.TextValue = "";
-                        entity8.Unit = MeasureType.No;
-                        resultEntities.Add(entity8);
+                        DataEntity refrigerantIdEntity = entity.Clone();
+                        refrigerantIdEntity.ID = "VAR_in_refrigerant_id";
+                        refrigerantIdEntity.NumericValue = in_refrigerant_id;
+                        refrigerantIdEntity.TextValue = "";
+                        refrigerantIdEntity.Unit = MeasureType.No;
+                        resultEntities.Add(refrigerantIdEntity);
                     }
                     #endregion
                     break;
@@ -627,13 +625,13 @@ namespace TalbeNia.Communicator.NASA
                 case "STR_IN_INSTALL_INDOOR_SETUP_INFO":
                     if (thisMessage.Structure.Length == 12)
                     {
-                        DataEntity retDataEntity = entity.Clone();
-                        retDataEntity.ID = "Enum_Mtfc_Exist";
+                        DataEntity mtfcExistEntity = entity.Clone();
+                        mtfcExistEntity.ID = "Enum_Mtfc_Exist";
                         // Bit 3 of byte 8 gives 0 or 1. The structure must be exactly 12 bytes, or
                         // nothing is added.
                         int mtfc_exist = (thisMessage.Structure[8] & 0x08) >> 3;
-                        retDataEntity.NumericValue = mtfc_exist;
-                        resultEntities.Add(retDataEntity);
+                        mtfcExistEntity.NumericValue = mtfc_exist;
+                        resultEntities.Add(mtfcExistEntity);
                     }
                     break;
                 default:
@@ -717,67 +715,67 @@ namespace TalbeNia.Communicator.NASA
                     // therefore yields 0..65535 with no sign extension.
                     long set_temp = (thisMessage.MsgValue & 0xFFFF0000) >> 16;
 
-                    DataEntity result = entity.Clone();
-                    result.ID = "Enum_in_Empty_Room_Operation_Mode";
-                    result.NumericValue = operation_mode;
-                    switch ((int)result.NumericValue)
+                    DataEntity operationModeEntity = entity.Clone();
+                    operationModeEntity.ID = "Enum_in_Empty_Room_Operation_Mode";
+                    operationModeEntity.NumericValue = operation_mode;
+                    switch ((int)operationModeEntity.NumericValue)
                     {
                         case 0x00:
-                            result.TextValue = "Auto";
+                            operationModeEntity.TextValue = "Auto";
                             break;
                         case 0x01:
-                            result.TextValue = "Cool";
+                            operationModeEntity.TextValue = "Cool";
                             break;
                         case 0x02:
-                            result.TextValue = "Dry";  
+                            operationModeEntity.TextValue = "Dry";  
                             break;
                         case 0x03:
-                            result.TextValue = "Fan";
+                            operationModeEntity.TextValue = "Fan";
                             break;
                         case 0x04:
-                            result.TextValue = "Heat";
+                            operationModeEntity.TextValue = "Heat";
                             break;
                         default:
-                            result.TextValue = "Unknown";
+                            operationModeEntity.TextValue = "Unknown";
                             break;
                     }
 
-                    EntityReceived(this, new DataEntityEventArgs(result));
+                    EntityReceived(this, new DataEntityEventArgs(operationModeEntity));
 
-                    DataEntity result2 = entity.Clone();
-                    result2.ID = "Enum_in_Empty_Room_Fan_Mode";
-                    result2.NumericValue = fan_mode;
-                    switch ((int)result2.NumericValue)
+                    DataEntity fanModeEntity = entity.Clone();
+                    fanModeEntity.ID = "Enum_in_Empty_Room_Fan_Mode";
+                    fanModeEntity.NumericValue = fan_mode;
+                    switch ((int)fanModeEntity.NumericValue)
                     {
                         case 0x00:
-                            result2.TextValue = "Auto";
+                            fanModeEntity.TextValue = "Auto";
                             break;
                         case 0x01:
-                            result2.TextValue = "Low";
+                            fanModeEntity.TextValue = "Low";
                             break;
                         case 0x02:
-                            result2.TextValue = "Mid";
+                            fanModeEntity.TextValue = "Mid";
                             break;
                         case 0x03:
-                            result2.TextValue = "High";
+                            fanModeEntity.TextValue = "High";
                             break;
                         case 0x04:
-                            result2.TextValue = "Turbo";
+                            fanModeEntity.TextValue = "Turbo";
                             break;
                         default:
-                            result2.TextValue = "Unknown";
+                            fanModeEntity.TextValue = "Unknown";
                             break;
                     }
 
 
-                    EntityReceived(this, new DataEntityEventArgs(result2));
+                    EntityReceived(this, new DataEntityEventArgs(fanModeEntity));
 
-                    DataEntity result3 = entity.Clone();
-                    result3.ID = "VAR_in_Empty_Room_Set_Temp";
-                    result3.NumericValue = set_temp / (double)10;
-                    result3.Unit = MeasureType.Temperature;
+                    DataEntity setTempEntity = entity.Clone();
+                    setTempEntity.ID = "VAR_in_Empty_Room_Set_Temp";
+                    setTempEntity.NumericValue = set_temp / (double)10;
+                    setTempEntity.Unit = MeasureType.Temperature;
 
-                    EntityReceived(this, new DataEntityEventArgs(result3));
+                    EntityReceived(this, new DataEntityEventArgs(setTempEntity));
                 }
             }
         }
@@ -791,15 +789,15 @@ namespace TalbeNia.Communicator.NASA
             // The starting value is true, so a Condition with no LogicalOperation passes. "Equal"
             // sets the result afresh. "Greater Than" and "Less Than" are checked only while the
             // result is still true, so they join with earlier results as an AND.
-            bool isDifAddress = true;
+            bool conditionMet = true;
 
             double[] valueOfOperand = null;
             string[] valueOfAddress = null;
-            bool isAddressVariable = false;
+            bool isDestAddressMatched = false;
 
             foreach (XPathNavigator logicalOperation in logicalOperationIter)
             {
-                string operand = logicalOperation.GetAttribute("Operator", "");
+                string operatorName = logicalOperation.GetAttribute("Operator", "");
                 XPathNodeIterator operands = logicalOperation.SelectChildren(XPathNodeType.Element);
 
                 // An operation is treated as an address comparison when its operands' XML contains
@@ -819,51 +817,51 @@ namespace TalbeNia.Communicator.NASA
                 // is false.
                 if (valueOfOperand != null)
                 {
-                    if (operand == "Equal")
+                    if (operatorName == "Equal")
                     {
                         if (valueOfOperand[0] == valueOfOperand[1])
-                            isDifAddress = true;
+                            conditionMet = true;
                         else
-                            isDifAddress = false;
+                            conditionMet = false;
                     }
-                    else if (operand == "Greater Than" && isDifAddress)
+                    else if (operatorName == "Greater Than" && conditionMet)
                     {
                         if (valueOfOperand[0] > valueOfOperand[1])
                         {
-                            isDifAddress = true;
+                            conditionMet = true;
                         }
                         else
-                            isDifAddress = false;
+                            conditionMet = false;
                     }
-                    else if (operand == "Less Than" && isDifAddress)
+                    else if (operatorName == "Less Than" && conditionMet)
                     {
                         if (valueOfOperand[0] < valueOfOperand[1])
                         {
-                            isDifAddress = true;
+                            conditionMet = true;
                         }
                         else
-                            isDifAddress = false;
+                            conditionMet = false;
                     }
                 }
                 else
                 {
-                    if (operand == "Equal")
+                    if (operatorName == "Equal")
                     {
                         switch (valueOfAddress[0])
                         {
                             // The DA comparison never fails the condition. It only decides through
-                            // isAddressVariable whether a later replaceID action renames the
+                            // isDestAddressMatched whether a later replaceID action renames the
                             // entity.
                             case "DA":
                                 if (entity.NDestAddress.ToString() == valueOfAddress[1])
                                 {
-                                    isDifAddress = true;
-                                    isAddressVariable = true;
+                                    conditionMet = true;
+                                    isDestAddressMatched = true;
                                 }
                                 else
                                 {
-                                    isDifAddress = true;
-                                    isAddressVariable = false;
+                                    conditionMet = true;
+                                    isDestAddressMatched = false;
                                 }
 
                                 break;
@@ -881,14 +879,14 @@ namespace TalbeNia.Communicator.NASA
             // always passes, and the ID changes only if the destination matched.
             if (actionNavigator.GetAttribute("KindOfAction", "") == "enable")
             {
-                if (isDifAddress)
+                if (conditionMet)
                     ret = true;
                 else
                 {
                     ret = false;
                 }
             }
-            else if (actionNavigator.GetAttribute("KindOfAction", "") == "replaceValue" && isDifAddress)
+            else if (actionNavigator.GetAttribute("KindOfAction", "") == "replaceValue" && conditionMet)
             {
 
                 VariableContent varContent = Variables.GetContent(actionNavigator.Value, entity.NSenderAddress.ToString());
@@ -901,12 +899,11 @@ namespace TalbeNia.Communicator.NASA
                     ret = false;
                 }
             }
-            else if (actionNavigator.GetAttribute("KindOfAction", "") == "replaceID" && isDifAddress)
+            else if (actionNavigator.GetAttribute("KindOfAction", "") == "replaceID" && conditionMet)
             {
-                if (isAddressVariable)
+                if (isDestAddressMatched)
                 {
-                    string id = actionNavigator.Value;
-                    entity.ID = id;
+                    entity.ID = actionNavigator.Value;
 
                 }
 
@@ -926,15 +923,15 @@ namespace TalbeNia.Communicator.NASA
         {
             XPathNodeIterator arithmaticIter = thisNavigator.Select("ns:Arithmatic", _namespaceManager);
 
-            double tmpVal = (double)Convert.ToDouble(value);
+            double runningValue = value;
 
             // Operations apply in document order to the running value. Example: raw 250, then
             // Division 10 and Subtract 40, gives -15.
             foreach (XPathNavigator element in arithmaticIter)
             {
 
-                string str = null;
-                double tmp;
+                string hexText = null;
+                double operandValue;
 
                 string Operation = element.GetAttribute("Operation", "");
 
@@ -945,15 +942,15 @@ namespace TalbeNia.Communicator.NASA
                 {
                     if (element.Value.Contains("0x"))
                     {
-                        str = element.Value;
-                        str = str.Substring(2, str.Length - 2);
+                        hexText = element.Value;
+                        hexText = hexText.Substring(2, hexText.Length - 2);
                     }
                     // 16진수
-                    tmp = (int)int.Parse(str, System.Globalization.NumberStyles.HexNumber);
+                    operandValue = int.Parse(hexText, System.Globalization.NumberStyles.HexNumber);
                 }
                 else
                 {
-                    tmp = (double)double.Parse(element.Value, CultureInfo.InvariantCulture);
+                    operandValue = double.Parse(element.Value, CultureInfo.InvariantCulture);
                 }
 
 
@@ -965,37 +962,37 @@ namespace TalbeNia.Communicator.NASA
                 {
                     case "ADD":
                     case "ADDITION":
-                        tmpVal += tmp;
+                        runningValue += operandValue;
                         break;
 
                     case "SUB":
                     case "SUBTRACT":
-                        tmpVal -= tmp;
+                        runningValue -= operandValue;
                         break;
 
                     case "MUL":
                     case "MULTIPLY":
-                        tmpVal *= tmp;
+                        runningValue *= operandValue;
                         break;
 
                     case "DIV":
                     case "DIVISION":
-                        tmpVal /= tmp;
+                        runningValue /= operandValue;
                         break;
 
                     case "SUBSTITUTION":
-                        tmpVal = tmp;
+                        runningValue = operandValue;
                         break;
 
                     case "LOGICALAND":
                         // LogicalAnd truncates both sides to int first, so any fraction from
                         // earlier steps is lost.
-                        tmpVal = (int)tmpVal & (int)tmp;
+                        runningValue = (int)runningValue & (int)operandValue;
                         break;
 
                 }
             }
-            return tmpVal;
+            return runningValue;
         }
 
         private DataEntity CreateTestRunDataEntity(NMessageSet thisMessage, NAddress senderAddress, string id, int byteIndex, int bitIndex)
@@ -1038,19 +1035,19 @@ namespace TalbeNia.Communicator.NASA
             foreach (XPathNavigator operand in operands)
             {
 
-                string addValue = "";
+                string addressValue = "";
 
                 string type = operand.GetAttribute("Type", "");
 
                 if (type == "addressvariable")
                 {
-                    addValue = operand.Value;
+                    addressValue = operand.Value;
                 }
                 else if (type == "addressconstant")
                 {
-                    addValue = operand.Value;
+                    addressValue = operand.Value;
                 }
-                retValue.Add(addValue);
+                retValue.Add(addressValue);
 
             }
             return retValue.ToArray();
@@ -1072,7 +1069,7 @@ namespace TalbeNia.Communicator.NASA
                     }
                     else
                     {
-                        System.Diagnostics.Debug.WriteLine("변수값" + operand.Value.ToString() + "  :" + varContent.Data.ToString());
+                        System.Diagnostics.Debug.WriteLine("변수값" + operand.Value + "  :" + varContent.Data.ToString());
                         value = double.Parse(varContent.Data, CultureInfo.InvariantCulture);
                     }
                 }
@@ -1618,10 +1615,10 @@ namespace TalbeNia.Communicator.NASA
 					string outputCode = "1";
 					for (int i = 0; i <= 9; i++)
 					{
-						int x = structure[i] >> 4;
-						int y = structure[i] & 0x0F;
-						outputCode += x.ToString("X");
-						outputCode += y.ToString("X");
+						int highNibble = structure[i] >> 4;
+						int lowNibble = structure[i] & 0x0F;
+						outputCode += highNibble.ToString("X");
+						outputCode += lowNibble.ToString("X");
 					}	
 					break;
 			}
