@@ -174,9 +174,9 @@ namespace TalbeNia.Shared.Gadget
         /// A missing AddressClass attribute yields Undefiend. Any other text must match an enum
         /// name exactly, or Enum.Parse throws and construction fails.
         /// </summary>
-        AddressClass InitializeDeviceType(DisplayRuleParser _parser)
+        AddressClass InitializeDeviceType(DisplayRuleParser parser)
         {
-            string typeOfDevice = _parser.CurrentNavigator.GetAttribute("AddressClass", "");
+            string typeOfDevice = parser.CurrentNavigator.GetAttribute("AddressClass", "");
             if (typeOfDevice == string.Empty)
                 return AddressClass.Undefiend;
 
@@ -213,8 +213,7 @@ namespace TalbeNia.Shared.Gadget
 
         public bool GetValueEntity(DisplayKEY displayID, out GadgetEntity value)
         {
-            bool result = _valueDictionary.TryGetValue(displayID, out value);
-            return result;
+            return _valueDictionary.TryGetValue(displayID, out value);
         }
 
         /// <summary>
@@ -346,15 +345,15 @@ namespace TalbeNia.Shared.Gadget
             if (deviceRange != string.Empty)
             {
                 deviceRange = deviceRange.Trim();
-                string[] deviceadds = deviceRange.Split(',');
-                foreach (string s in deviceadds)
+                string[] entries = deviceRange.Split(',');
+                foreach (string s in entries)
                 {
                     if (s.Contains("~"))
                     {
-                        string[] vs = s.Split('~');
+                        string[] bounds = s.Split('~');
                         int start, end;
-                        start = Convert.ToInt32(vs[0], 16);
-                        end = Convert.ToInt32(vs[1], 16);
+                        start = Convert.ToInt32(bounds[0], 16);
+                        end = Convert.ToInt32(bounds[1], 16);
                         // The bounds are inclusive. If start is greater than end, nothing is
                         // added. Entries are not deduplicated.
                         for (int i = start; i <= end; ++i)

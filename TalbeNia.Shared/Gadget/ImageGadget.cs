@@ -79,8 +79,7 @@ namespace TalbeNia.Shared.Gadget
                     _image = new Bitmap(fileImage);
             }
 
-            XPathNodeIterator iterator = _parser.Select("./ns:Factor");
-            foreach (XPathNavigator factorNav in iterator)
+            foreach (XPathNavigator factorNav in _parser.Select("./ns:Factor"))
             {
                 // Moves the shared parser, so the relative selects below resolve under this
                 // Factor. The parser is not restored afterwards.
