@@ -440,7 +440,7 @@ namespace TalbeNia.Service
             {
                 // The value is little-endian 16-bit. For example, bytes 0x2C and 0x01 give 44 + 1
                 // × 256 = 300.
-                _number = (int)thisPage[0] + ((int)thisPage[1]) * 256;
+                _number = thisPage[0] + thisPage[1] * 256;
                 commonData[0] = _number.ToString();
             }
 
@@ -451,7 +451,7 @@ namespace TalbeNia.Service
             }
             else
             {
-                _number = (int)thisPage[2] + ((int)thisPage[3]) * 256;
+                _number = thisPage[2] + thisPage[3] * 256;
                 commonData[1] = _number.ToString();
             }
 
@@ -462,7 +462,7 @@ namespace TalbeNia.Service
             }
             else
             {
-                _number = (int)thisPage[4] + ((int)thisPage[5]) * 256;
+                _number = thisPage[4] + thisPage[5] * 256;
                 commonData[2] = _number.ToString();
             }
 
@@ -479,7 +479,7 @@ namespace TalbeNia.Service
 
             //냉방 난방
             string coolHeat;
-            switch ((int)thisPage[7])
+            switch (thisPage[7])
             {
                 case 0x00:
                     coolHeat = "Stop";
@@ -514,20 +514,19 @@ namespace TalbeNia.Service
             {
                 foreach (byte[] thisPage in dataList)
                 {
-                    byte[] byteArray = thisPage;
                     int offset = 0;
 
                     // Layout for this model: an 8-byte common block, one 44-byte outdoor block,
                     // then 64 indoor blocks of 4 bytes each, 308 bytes in all.
-                    WriteCommonData(byteArray, offset, 8);
+                    WriteCommonData(thisPage, offset, 8);
                     offset += 8;
 
-                    WriteOutdoorData(byteArray, offset, 44);
+                    WriteOutdoorData(thisPage, offset, 44);
                     offset += 44;
 
                     for (int i = 0; i < 64; i++)
                     {
-                        WriteIndoorData(byteArray, offset, 4);
+                        WriteIndoorData(thisPage, offset, 4);
                         offset += 4;
                     }
                     // A lone carriage return ends the row, the same as the header rows.
@@ -538,29 +537,28 @@ namespace TalbeNia.Service
             {
                 foreach (byte[] thisPage in dataList)
                 {
-                    byte[] byteArray = thisPage;
                     int offset = 0;
 
                     // Layout for the other models: 8 bytes common, then 4 × 44 outdoor, 64 × 4
                     // indoor and 16 × 3 MCU blocks, 488 bytes in all. This matches the reference
                     // page size.
-                    WriteCommonData(byteArray, offset, 8);
+                    WriteCommonData(thisPage, offset, 8);
                     offset += 8;
 
                     for (int i = 0; i < 4; i++)
                     {
-                        WriteOutdoorData(byteArray, offset, 44);
+                        WriteOutdoorData(thisPage, offset, 44);
                         offset += 44;
                     }
 
                     for (int i = 0; i < 64; i++)
                     {
-                        WriteIndoorData(byteArray, offset, 4);
+                        WriteIndoorData(thisPage, offset, 4);
                         offset += 4;
                     }
                     for (int i = 0; i < 16; i++)
                     {
-                        WriteMCUData(byteArray, offset, 3);
+                        WriteMCUData(thisPage, offset, 3);
                         offset += 3;
                     }
                     _excelWriter.Write("\r");
@@ -572,9 +570,9 @@ namespace TalbeNia.Service
 
         /// <summary>
         /// Writes three columns for an MCU block. The first two bytes are signed, and the third is
-        /// scaled by 10. 0xFF means no value and is written as "-". The parameter p is not read.
+        /// scaled by 10. 0xFF means no value and is written as "-". The count argument is not read.
         /// </summary>
-        private void WriteMCUData(byte[] thisPage, int offset, int p)
+        private void WriteMCUData(byte[] thisPage, int offset, int count)
         {
             int _number;
             if (thisPage[offset] == 0xFF)
@@ -583,7 +581,7 @@ namespace TalbeNia.Service
             }
             else
             {
-                _number = (int)thisPage[offset];
+                _number = thisPage[offset];
                 // This converts a two's-complement byte. For example, 0xF6 (246) becomes -10. 0xFF
                 // is caught earlier, so -1 can never be written.
                 if (_number > 127)
@@ -600,7 +598,7 @@ namespace TalbeNia.Service
             }
             else
             {
-                _number = (int)thisPage[offset + 1];
+                _number = thisPage[offset + 1];
                 if (_number > 127)
                 {
                     _number -= 256;
@@ -616,15 +614,14 @@ namespace TalbeNia.Service
             {
                 // The stored value is one tenth of the shown value. For example, 35 is written as
                 // 350.
-                int _number2 = (int)thisPage[offset + 2] * 10;
-                _excelWriter.Write(_number2.ToString() + "\t");
+                _excelWriter.Write((thisPage[offset + 2] * 10).ToString() + "\t");
             }
         }
 
         /// <summary>
         /// Writes four columns for an indoor unit: three signed bytes, then one byte scaled by 10.
         /// </summary>
-        private void WriteIndoorData(byte[] thisPage, int offset, int p)
+        private void WriteIndoorData(byte[] thisPage, int offset, int count)
         {
             int _number;
             if (thisPage[offset] == 0xFF)
@@ -633,7 +630,7 @@ namespace TalbeNia.Service
             }
             else
             {
-                _number = (int)thisPage[offset];
+                _number = thisPage[offset];
                 if (_number > 127)
                 {
                     _number -= 256;
@@ -649,7 +646,7 @@ namespace TalbeNia.Service
 
             else
             {
-                _number = (int)thisPage[offset + 1];
+                _number = thisPage[offset + 1];
                 if (_number > 127)
                 {
                     _number -= 256;
@@ -664,7 +661,7 @@ namespace TalbeNia.Service
             }
             else
             {
-                _number = (int)thisPage[offset + 2];
+                _number = thisPage[offset + 2];
                 if (_number > 127)
                 {
                     _number -= 256;
@@ -678,24 +675,23 @@ namespace TalbeNia.Service
             }
             else
             {
-                int _number2 = (int)thisPage[offset + 3] * 10;
-                _excelWriter.Write(_number2.ToString() + "\t");
+                _excelWriter.Write((thisPage[offset + 3] * 10).ToString() + "\t");
             }
         }
 
         /// <summary>
         /// Writes the 53 columns of one outdoor block, in the same order as the header loop. Bytes
         /// 14–17 are two 16-bit values shown in tenths. Bytes 30–35 and 43 are signed. Bytes 36–37
-        /// are scaled by 10. Bytes 40–42 are bit flags giving 14 On/Off columns. The parameter p is
+        /// are scaled by 10. Bytes 40–42 are bit flags giving 14 On/Off columns. The count argument is
         /// not read.
         /// </summary>
-        private void WriteOutdoorData(byte[] thisPage, int offset, int p)
+        private void WriteOutdoorData(byte[] thisPage, int offset, int count)
         {
             int _number;
 
             string operationMode;
             // Codes not listed here are written as "-". This keeps the column count fixed.
-            switch ((int)thisPage[offset])
+            switch (thisPage[offset])
             {
                 case 0x00:
                     operationMode = "Stop";
@@ -898,9 +894,8 @@ namespace TalbeNia.Service
             }
             else
             {
-                _number = (int)thisPage[offset + 14] + ((int)thisPage[offset + 15]) * 256;
-                double _value = (double)_number / 10.0;
-                _excelWriter.Write(_value.ToString() + "\t");
+                _number = thisPage[offset + 14] + thisPage[offset + 15] * 256;
+                _excelWriter.Write((_number / 10.0).ToString() + "\t");
             }
 
             if (thisPage[offset + 16] == 0xFF && thisPage[offset + 17] == 0xFF)
@@ -909,9 +904,8 @@ namespace TalbeNia.Service
             }
             else
             {
-                _number = (int)thisPage[offset + 16] + ((int)thisPage[offset + 17]) * 256;
-                double _value = (double)_number / 10.0;
-                _excelWriter.Write(_value.ToString() + "\t");
+                _number = thisPage[offset + 16] + thisPage[offset + 17] * 256;
+                _excelWriter.Write((_number / 10.0).ToString() + "\t");
             }
 
             if (thisPage[offset + 18] == 0xFF)
@@ -1028,7 +1022,7 @@ namespace TalbeNia.Service
             }
             else
             {
-                _number = (int)thisPage[offset + 30];
+                _number = thisPage[offset + 30];
                 if (_number > 127)
                 {
                     _number -= 256;
@@ -1042,7 +1036,7 @@ namespace TalbeNia.Service
             }
             else
             {
-                _number = (int)thisPage[offset + 31];
+                _number = thisPage[offset + 31];
                 if (_number > 127)
                 {
                     _number -= 256;
@@ -1056,7 +1050,7 @@ namespace TalbeNia.Service
             }
             else
             {
-                _number = (int)thisPage[offset + 32];
+                _number = thisPage[offset + 32];
                 if (_number > 127)
                 {
                     _number -= 256;
@@ -1069,7 +1063,7 @@ namespace TalbeNia.Service
             }
             else
             {
-                _number = (int)thisPage[offset + 33];
+                _number = thisPage[offset + 33];
                 if (_number > 127)
                 {
                     _number -= 256;
@@ -1083,7 +1077,7 @@ namespace TalbeNia.Service
             }
             else
             {
-                _number = (int)thisPage[offset + 34];
+                _number = thisPage[offset + 34];
                 if (_number > 127)
                 {
                     _number -= 256;
@@ -1097,7 +1091,7 @@ namespace TalbeNia.Service
             }
             else
             {
-                _number = (int)thisPage[offset + 35];
+                _number = thisPage[offset + 35];
                 if (_number > 127)
                 {
                     _number -= 256;
@@ -1111,7 +1105,7 @@ namespace TalbeNia.Service
             }
             else
             {
-                _number = (int)thisPage[offset + 36] * 10;
+                _number = thisPage[offset + 36] * 10;
                 _excelWriter.Write(_number.ToString() + "\t");
             }
 
@@ -1121,7 +1115,7 @@ namespace TalbeNia.Service
             }
             else
             {
-                _number = (int)thisPage[offset + 37] * 10;
+                _number = thisPage[offset + 37] * 10;
                 _excelWriter.Write(_number.ToString() + "\t");
             }
 
@@ -1131,7 +1125,7 @@ namespace TalbeNia.Service
             }
             else
             {
-                _number = (int)thisPage[offset + 38];
+                _number = thisPage[offset + 38];
                 _excelWriter.Write(_number.ToString() + "\t");
             }
 
@@ -1279,7 +1273,7 @@ namespace TalbeNia.Service
             }
             else
             {
-                _number = (int)thisPage[offset + 43];
+                _number = thisPage[offset + 43];
                 if (_number > 127)
                 {
                     _number -= 256;
@@ -1303,7 +1297,7 @@ namespace TalbeNia.Service
             }
             else
             {
-                _number = (int)thisPage[offset] + ((int)thisPage[offset + 1]) * 256;
+                _number = thisPage[offset] + thisPage[offset + 1] * 256;
                 // The time value is written with a "Sec" suffix, so it cannot be read as a plain
                 // number in the sheet.
                 _excelWriter.Write(_number.ToString() + "Sec\t");
@@ -1316,7 +1310,7 @@ namespace TalbeNia.Service
             }
             else
             {
-                _number = (int)thisPage[offset + 2] + ((int)thisPage[offset + 3]) * 256;
+                _number = thisPage[offset + 2] + thisPage[offset + 3] * 256;
                 _excelWriter.Write(_number.ToString() + "\t");
             }
 
@@ -1327,7 +1321,7 @@ namespace TalbeNia.Service
             }
             else
             {
-                _number = (int)thisPage[offset + 4] + ((int)thisPage[offset + 5]) * 256;
+                _number = thisPage[offset + 4] + thisPage[offset + 5] * 256;
                 _excelWriter.Write(_number.ToString() + "\t");
             }
 
@@ -1343,7 +1337,7 @@ namespace TalbeNia.Service
 
             //냉방 난방
             string coolHeat;
-            switch ((int)thisPage[offset + 7])
+            switch (thisPage[offset + 7])
             {
                 case 0x00:
                     coolHeat = "Stop";
@@ -1541,8 +1535,7 @@ namespace TalbeNia.Service
             List<EepromIndoorDataTable> tables = new List<EepromIndoorDataTable>();
             for (int i = 0; i < 64; i++)
             {
-                EepromIndoorDataTable tmp = new EepromIndoorDataTable();
-                tables.Add(tmp);
+                tables.Add(new EepromIndoorDataTable());
             }
 
             foreach (byte[] thisPage in eepromData)
@@ -1579,7 +1572,7 @@ namespace TalbeNia.Service
                 datas[i] = thisPage[offset + (i < 16 ? i : i < 38 ? i + 2 : 43)].ToString();
             }
             string operationMode;
-            switch ((int)thisPage[offset])
+            switch (thisPage[offset])
             {
                 case 0x00:
                     operationMode = "Stop";
@@ -1662,18 +1655,14 @@ namespace TalbeNia.Service
 
             if (thisPage[offset + 14] != 0xFF || thisPage[offset + 15] != 0xFF)
             {
-                _number = (int)thisPage[offset + 14] + ((int)thisPage[offset + 15]) * 256;
-                double _value = (double)_number / 10.0;
-
-                datas[14] = _value.ToString();
+                _number = thisPage[offset + 14] + thisPage[offset + 15] * 256;
+                datas[14] = (_number / 10.0).ToString();
             }
 
             if (thisPage[offset + 16] != 0xFF || thisPage[offset + 17] != 0xFF)
             {
-                _number = (int)thisPage[offset + 16] + ((int)thisPage[offset + 17]) * 256;
-                double _value = (double)_number / 10.0;
-
-                datas[15] = _value.ToString();
+                _number = thisPage[offset + 16] + thisPage[offset + 17] * 256;
+                datas[15] = (_number / 10.0).ToString();
             }
 
             if (thisPage[offset + 18] != 0xFF)
@@ -1749,7 +1738,7 @@ namespace TalbeNia.Service
             if (thisPage[offset + 30] != 0xFF)
             {
 
-                _number = (int)thisPage[offset + 30];
+                _number = thisPage[offset + 30];
                 if (_number > 127)
                 {
                     _number -= 256;
@@ -1760,7 +1749,7 @@ namespace TalbeNia.Service
             if (thisPage[offset + 31] != 0xFF)
             {
 
-                _number = (int)thisPage[offset + 31];
+                _number = thisPage[offset + 31];
                 if (_number > 127)
                 {
                     _number -= 256;
@@ -1771,7 +1760,7 @@ namespace TalbeNia.Service
             if (thisPage[offset + 32] != 0xFF)
             {
 
-                _number = (int)thisPage[offset + 32];
+                _number = thisPage[offset + 32];
                 if (_number > 127)
                 {
                     _number -= 256;
@@ -1781,7 +1770,7 @@ namespace TalbeNia.Service
             if (thisPage[offset + 33] != 0xFF)
             {
 
-                _number = (int)thisPage[offset + 33];
+                _number = thisPage[offset + 33];
                 if (_number > 127)
                 {
                     _number -= 256;
@@ -1792,7 +1781,7 @@ namespace TalbeNia.Service
             if (thisPage[offset + 34] != 0xFF)
             {
 
-                _number = (int)thisPage[offset + 34];
+                _number = thisPage[offset + 34];
                 if (_number > 127)
                 {
                     _number -= 256;
@@ -1803,7 +1792,7 @@ namespace TalbeNia.Service
             if (thisPage[offset + 35] != 0xFF)
             {
 
-                _number = (int)thisPage[offset + 35];
+                _number = thisPage[offset + 35];
                 if (_number > 127)
                 {
                     _number -= 256;
@@ -1814,13 +1803,13 @@ namespace TalbeNia.Service
             if (thisPage[offset + 36] != 0xFF)
             {
 
-                datas[34] = ((int)thisPage[offset + 36] * 10).ToString();
+                datas[34] = (thisPage[offset + 36] * 10).ToString();
             }
 
             if (thisPage[offset + 37] != 0xFF)
             {
 
-                datas[35] = ((int)thisPage[offset + 37] * 10).ToString();
+                datas[35] = (thisPage[offset + 37] * 10).ToString();
             }
 
             if (thisPage[offset + 38] != 0xFF)
@@ -1963,7 +1952,7 @@ namespace TalbeNia.Service
 
             if (thisPage[offset + 43] != 0xFF)
             {
-                _number = (int)thisPage[offset + 43];
+                _number = thisPage[offset + 43];
                 if (_number > 127)
                 {
                     _number -= 256;
@@ -2021,14 +2010,14 @@ namespace TalbeNia.Service
             byte[] result = new byte[488];
 
             int offset = 8;
-            int _temp1 = 0;
-            int _temp2 = 0;
-            int _temp3 = 0;
-            int _dCount1 = 0;
-            int _dCount2 = 0;
-            int _dCount3 = 0;
-            int _avg1 = 0;
-            int _avg2 = 0;
+            int _sum14 = 0;
+            int _sum16 = 0;
+            int _sum43 = 0;
+            int _absent14 = 0;
+            int _absent16 = 0;
+            int _absent43 = 0;
+            int _avg14 = 0;
+            int _avg16 = 0;
 
 
             // 냉동기 실행 후경과 시간은 EEPROM 5페이지 Fix값 입력
@@ -2044,12 +2033,12 @@ namespace TalbeNia.Service
             // stops at 184, where the indoor area starts.
             while (offset < 184)
             {
-                _temp1 = 0;
-                _temp2 = 0;
-                _temp3 = 0;
-                _dCount1 = 0;
-                _dCount2 = 0;
-                _dCount3 = 0;
+                _sum14 = 0;
+                _sum16 = 0;
+                _sum43 = 0;
+                _absent14 = 0;
+                _absent16 = 0;
+                _absent43 = 0;
 
                 // The operation mode and the next four bytes are copied from page 5 and are not
                 // averaged, because they are codes or counts rather than measurements.
@@ -2062,23 +2051,23 @@ namespace TalbeNia.Service
 
                 for (int i = 5; i < 14; i++)
                 {
-                    int count = 0, _innerDataCount = 0, avg_value;
+                    int sum = 0, absentCount = 0, avg_value;
                     for (int j = 0; j < _eepromData.Count; j++)
                     {
                         if (_eepromData[j][offset + i] != 0xFF)
                         {
-                            count += _eepromData[j][offset + i];
+                            sum += _eepromData[j][offset + i];
                         }
                         else
                         {
-                            _innerDataCount++;
+                            absentCount++;
                         }
 
                     }
                     // This is integer division, so the average is truncated. For example, the
                     // values 10, 11 and 0xFF give 21 / (3 - 1) = 10. The cast to byte keeps only
                     // the low 8 bits.
-                    avg_value = _eepromData.Count == _innerDataCount ? 0xFF : count / (_eepromData.Count - _innerDataCount);
+                    avg_value = _eepromData.Count == absentCount ? 0xFF : sum / (_eepromData.Count - absentCount);
                     result[offset + i] = (byte)avg_value;
                 }
 
@@ -2087,54 +2076,54 @@ namespace TalbeNia.Service
                     // As in the Excel writer, a pair is left out only when both bytes are 0xFF.
                     if (_eepromData[k][offset + 14] != 0xFF || _eepromData[k][offset + 15] != 0xFF)
                     {
-                        _temp1 += _eepromData[k][offset + 14] + _eepromData[k][offset + 15] * 256;
+                        _sum14 += _eepromData[k][offset + 14] + _eepromData[k][offset + 15] * 256;
                     }
                     else
                     {
-                        _dCount1++;
+                        _absent14++;
                     }
                 }
 
                 // The 16-bit average is stored little-endian, to match how it is read elsewhere.
                 // For example, 1234 is stored as the bytes 0xD2 and 0x04.
-                _avg1 = _eepromData.Count == _dCount1 ? 0xFFFF : _temp1 / (_eepromData.Count - _dCount1);
-                result[offset + 14] = (byte)(_avg1 & 0xFF);
-                result[offset + 15] = (byte)(_avg1 >> 8);
+                _avg14 = _eepromData.Count == _absent14 ? 0xFFFF : _sum14 / (_eepromData.Count - _absent14);
+                result[offset + 14] = (byte)(_avg14 & 0xFF);
+                result[offset + 15] = (byte)(_avg14 >> 8);
 
                 for (int k = 0; k < _eepromData.Count; k++)
                 {
                     if (_eepromData[k][offset + 16] != 0xFF || _eepromData[k][offset + 17] != 0xFF)
                     {
-                        _temp2 += _eepromData[k][offset + 16] + _eepromData[k][offset + 17] * 256;
+                        _sum16 += _eepromData[k][offset + 16] + _eepromData[k][offset + 17] * 256;
                     }
                     else
                     {
-                        _dCount2++;
+                        _absent16++;
                     }
                 }
 
-                _avg2 = _eepromData.Count == _dCount2 ? 0xFFFF : _temp2 / (_eepromData.Count - _dCount2);
-                result[offset + 16] = (byte)(_avg2 & 0xFF);
-                result[offset + 17] = (byte)(_avg2 >> 8);
+                _avg16 = _eepromData.Count == _absent16 ? 0xFFFF : _sum16 / (_eepromData.Count - _absent16);
+                result[offset + 16] = (byte)(_avg16 & 0xFF);
+                result[offset + 17] = (byte)(_avg16 >> 8);
 
                 // Fields that are signed elsewhere (offsets 30–35 and 43) are averaged as signed
                 // bytes, and the average is stored back in two's complement.
                 for (int i = 18; i < 40; i++)
                 {
-                    int count = 0, _innerDataCount = 0, avg_value;
+                    int sum = 0, absentCount = 0, avg_value;
                     for (int j = 0; j < _eepromData.Count; j++)
                     {
                         if (_eepromData[j][offset + i] != 0xFF)
                         {
-                            count += i >= 30 && i <= 35 ? (sbyte)_eepromData[j][offset + i] : (int)_eepromData[j][offset + i];
+                            sum += i >= 30 && i <= 35 ? (sbyte)_eepromData[j][offset + i] : (int)_eepromData[j][offset + i];
                         }
                         else
                         {
-                            _innerDataCount++;
+                            absentCount++;
                         }
 
                     }
-                    avg_value = _eepromData.Count == _innerDataCount ? 0xFF : count / (_eepromData.Count - _innerDataCount);
+                    avg_value = _eepromData.Count == absentCount ? 0xFF : sum / (_eepromData.Count - absentCount);
                     result[offset + i] = (byte)avg_value;
                 }
                 // The three flag bytes are copied from page 5, since averaging bit masks would
@@ -2148,14 +2137,14 @@ namespace TalbeNia.Service
                 {
                     if (_eepromData[k][offset + 43] != 0xFF)
                     {
-                        _temp3 += (sbyte)_eepromData[k][offset + 43];
+                        _sum43 += (sbyte)_eepromData[k][offset + 43];
                     }
                     else
                     {
-                        _dCount3++;
+                        _absent43++;
                     }
                 }
-                result[offset + 43] = (byte)(_eepromData.Count == _dCount3 ? 0xFF : _temp3 / (_eepromData.Count - _dCount3));
+                result[offset + 43] = (byte)(_eepromData.Count == _absent43 ? 0xFF : _sum43 / (_eepromData.Count - _absent43));
                 offset += 44;
             }
 

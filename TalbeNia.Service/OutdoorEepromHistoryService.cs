@@ -150,7 +150,7 @@ namespace TalbeNia.Service
 				Debug.WriteLine("Page "+EepromDataFrag[2].ToString()+"/"+EepromDataFrag[3].ToString()+"  , Frag "+EepromDataFrag[4].ToString()+"/"+EepromDataFrag[5].ToString());
 				// Fraction of fragments done, e.g. page 1 of 0..2 and fragment 2 of 0..4:
 				// (1*5+3)/(3*5)*100 = 53.3 percent.
-				double overallfrag = ((double)(EepromDataFrag[2] * (EepromDataFrag[5] + 1) + EepromDataFrag[4] + 1) / (double)((EepromDataFrag[3] + 1) * (EepromDataFrag[5] + 1))) * 100.0;
+				double overallfrag = ((double)(EepromDataFrag[2] * (EepromDataFrag[5] + 1) + EepromDataFrag[4] + 1) / ((EepromDataFrag[3] + 1) * (EepromDataFrag[5] + 1))) * 100.0;
 
 				if (ProgressChanged != null) ProgressChanged(this, new ProgressChangedEventArgs(Convert.ToInt32(overallfrag), null));
 			}
