@@ -23,7 +23,7 @@ namespace Communicator.Service
     public class CommunicationService
     {
         private const ushort NetworkControlMessage = 0x2004;
-        private const ushort ResetModeMessage = 0x200C;
+        public const ushort ResetModeMessage = 0x200C;
         private const int RetryCount = 3;
 
         private class PendingReply

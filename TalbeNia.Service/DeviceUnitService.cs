@@ -95,8 +95,8 @@ namespace TalbeNia.Service
             workFinished++;
 
             // 16777215 is 0xFFFFFF, all 24 low bits set.
-            NPacket packet = NPacket.Create(NAddress.SelfBroadCast, NPacketType.Gathering, NDataType.DataRead, (ushort)1025, 16777215);
-            NMessageSet msgSet = new NMessageSet((ushort)8208);
+            NPacket packet = NPacket.Create(NAddress.SelfBroadCast, NPacketType.Gathering, NDataType.DataRead, EEPROMWriteService.AddressMainMessage, 16777215);
+            NMessageSet msgSet = new NMessageSet(8208);
             msgSet.MsgValue = 255;
             packet.MessageSetList.Add(msgSet);
             packet.Command.IsTryOnce = true;
@@ -113,8 +113,8 @@ namespace TalbeNia.Service
             _installInfoWorkThread.ReportProgress(0, "Collecting Module layer information");
             workFinished++;
 
-            NPacket packetModule = NPacket.Create(NAddress.ModuleBroadCast, NPacketType.Gathering, NDataType.DataRead, (ushort)1025, 16777215);
-            NMessageSet msgSetModule = new NMessageSet((ushort)8208);
+            NPacket packetModule = NPacket.Create(NAddress.ModuleBroadCast, NPacketType.Gathering, NDataType.DataRead, EEPROMWriteService.AddressMainMessage, 16777215);
+            NMessageSet msgSetModule = new NMessageSet(8208);
             msgSetModule.MsgValue = 255;
             packetModule.MessageSetList.Add(msgSetModule);
             packetModule.Command.IsTryOnce = true;
@@ -128,7 +128,7 @@ namespace TalbeNia.Service
             // sent.
             _installInfoWorkThread.ReportProgress(-1, "");
 
-            NPacket packetNodeStatus = NPacket.Create(NAddress.SelfBroadCast, NPacketType.Request, NDataType.Enumeration, (ushort)8202, 0);
+            NPacket packetNodeStatus = NPacket.Create(NAddress.SelfBroadCast, NPacketType.Request, NDataType.Enumeration, 8202, 0);
             ServiceManager.CommunicationService.NSend(packetNodeStatus);
         }
 
@@ -227,63 +227,63 @@ namespace TalbeNia.Service
             List<DeviceUnit> htUnits = FindDeviceUnits(NAddress.AddressClass.Indoor, "EhsHT");
             foreach (DeviceUnit dev in htUnits)
             {
-                NPacket packet0 = NPacket.Create(dev.Address, NPacketType.Request, NDataType.DataRead, (UInt16)16974, 0);
-                packet0.MessageSetList.Add(new NMessageSet((UInt16)16975));
-                packet0.MessageSetList.Add(new NMessageSet((UInt16)16976));
-                packet0.MessageSetList.Add(new NMessageSet((UInt16)16977));
-                packet0.MessageSetList.Add(new NMessageSet((UInt16)16978));
-                packet0.MessageSetList.Add(new NMessageSet((UInt16)16979));
-                packet0.MessageSetList.Add(new NMessageSet((UInt16)16980));
-                packet0.MessageSetList.Add(new NMessageSet((UInt16)16981));
-                packet0.MessageSetList.Add(new NMessageSet((UInt16)16982));
-                packet0.MessageSetList.Add(new NMessageSet((UInt16)16983));
-                packet0.MessageSetList.Add(new NMessageSet((UInt16)16984));
+                NPacket packet0 = NPacket.Create(dev.Address, NPacketType.Request, NDataType.DataRead, 16974, 0);
+                packet0.MessageSetList.Add(new NMessageSet(16975));
+                packet0.MessageSetList.Add(new NMessageSet(16976));
+                packet0.MessageSetList.Add(new NMessageSet(16977));
+                packet0.MessageSetList.Add(new NMessageSet(16978));
+                packet0.MessageSetList.Add(new NMessageSet(16979));
+                packet0.MessageSetList.Add(new NMessageSet(16980));
+                packet0.MessageSetList.Add(new NMessageSet(16981));
+                packet0.MessageSetList.Add(new NMessageSet(16982));
+                packet0.MessageSetList.Add(new NMessageSet(16983));
+                packet0.MessageSetList.Add(new NMessageSet(16984));
                 ServiceManager.CommunicationService.NSendAsync(packet0);
 
-                NPacket packet1 = NPacket.Create(dev.Address, NPacketType.Request, NDataType.DataRead, (UInt16)16985, 0);
-                packet1.MessageSetList.Add(new NMessageSet((UInt16)16531));
-                packet1.MessageSetList.Add(new NMessageSet((UInt16)16533));
-                packet1.MessageSetList.Add(new NMessageSet((UInt16)16534));
-                packet1.MessageSetList.Add(new NMessageSet((UInt16)16535));
-                packet1.MessageSetList.Add(new NMessageSet((UInt16)16992));
-                packet1.MessageSetList.Add(new NMessageSet((UInt16)16993));
-                packet1.MessageSetList.Add(new NMessageSet((UInt16)16994));
-                packet1.MessageSetList.Add(new NMessageSet((UInt16)16995));
-                packet1.MessageSetList.Add(new NMessageSet((UInt16)16996));
-                packet1.MessageSetList.Add(new NMessageSet((UInt16)16997));
-                packet1.MessageSetList.Add(new NMessageSet((UInt16)16536));
+                NPacket packet1 = NPacket.Create(dev.Address, NPacketType.Request, NDataType.DataRead, 16985, 0);
+                packet1.MessageSetList.Add(new NMessageSet(16531));
+                packet1.MessageSetList.Add(new NMessageSet(16533));
+                packet1.MessageSetList.Add(new NMessageSet(16534));
+                packet1.MessageSetList.Add(new NMessageSet(16535));
+                packet1.MessageSetList.Add(new NMessageSet(16992));
+                packet1.MessageSetList.Add(new NMessageSet(16993));
+                packet1.MessageSetList.Add(new NMessageSet(16994));
+                packet1.MessageSetList.Add(new NMessageSet(16995));
+                packet1.MessageSetList.Add(new NMessageSet(16996));
+                packet1.MessageSetList.Add(new NMessageSet(16997));
+                packet1.MessageSetList.Add(new NMessageSet(16536));
                 ServiceManager.CommunicationService.NSendAsync(packet1);
 
-                NPacket packet2 = NPacket.Create(dev.Address, NPacketType.Request, NDataType.DataRead, (UInt16)16998, 0);
-                packet2.MessageSetList.Add(new NMessageSet((UInt16)16999));
-                packet2.MessageSetList.Add(new NMessageSet((UInt16)17000));
-                packet2.MessageSetList.Add(new NMessageSet((UInt16)16537));
-                packet2.MessageSetList.Add(new NMessageSet((UInt16)16538));
-                packet2.MessageSetList.Add(new NMessageSet((UInt16)17001));
-                packet2.MessageSetList.Add(new NMessageSet((UInt16)17002));
-                packet2.MessageSetList.Add(new NMessageSet((UInt16)17003));
-                packet2.MessageSetList.Add(new NMessageSet((UInt16)16539));
-                packet2.MessageSetList.Add(new NMessageSet((UInt16)17004));
-                packet2.MessageSetList.Add(new NMessageSet((UInt16)16540));
-                packet2.MessageSetList.Add(new NMessageSet((UInt16)16541));
+                NPacket packet2 = NPacket.Create(dev.Address, NPacketType.Request, NDataType.DataRead, 16998, 0);
+                packet2.MessageSetList.Add(new NMessageSet(16999));
+                packet2.MessageSetList.Add(new NMessageSet(17000));
+                packet2.MessageSetList.Add(new NMessageSet(16537));
+                packet2.MessageSetList.Add(new NMessageSet(16538));
+                packet2.MessageSetList.Add(new NMessageSet(17001));
+                packet2.MessageSetList.Add(new NMessageSet(17002));
+                packet2.MessageSetList.Add(new NMessageSet(17003));
+                packet2.MessageSetList.Add(new NMessageSet(16539));
+                packet2.MessageSetList.Add(new NMessageSet(17004));
+                packet2.MessageSetList.Add(new NMessageSet(16540));
+                packet2.MessageSetList.Add(new NMessageSet(16541));
                 ServiceManager.CommunicationService.NSendAsync(packet2);
 
-                NPacket packet3 = NPacket.Create(dev.Address, NPacketType.Request, NDataType.DataRead, (UInt16)16542, 0);
-                packet3.MessageSetList.Add(new NMessageSet((UInt16)17005));
-                packet3.MessageSetList.Add(new NMessageSet((UInt16)17006));
-                packet3.MessageSetList.Add(new NMessageSet((UInt16)17007));
-                packet3.MessageSetList.Add(new NMessageSet((UInt16)17013));
-                packet3.MessageSetList.Add(new NMessageSet((UInt16)17014));
-                packet3.MessageSetList.Add(new NMessageSet((UInt16)17017));
-                packet3.MessageSetList.Add(new NMessageSet((UInt16)17018));
-                packet3.MessageSetList.Add(new NMessageSet((UInt16)17019));
+                NPacket packet3 = NPacket.Create(dev.Address, NPacketType.Request, NDataType.DataRead, 16542, 0);
+                packet3.MessageSetList.Add(new NMessageSet(17005));
+                packet3.MessageSetList.Add(new NMessageSet(17006));
+                packet3.MessageSetList.Add(new NMessageSet(17007));
+                packet3.MessageSetList.Add(new NMessageSet(17013));
+                packet3.MessageSetList.Add(new NMessageSet(17014));
+                packet3.MessageSetList.Add(new NMessageSet(17017));
+                packet3.MessageSetList.Add(new NMessageSet(17018));
+                packet3.MessageSetList.Add(new NMessageSet(17019));
                 ServiceManager.CommunicationService.NSendAsync(packet3);
 
-                NPacket packet4 = NPacket.Create(dev.Address, NPacketType.Request, NDataType.DataRead, (UInt16)17020, 0);
-                packet4.MessageSetList.Add(new NMessageSet((UInt16)16548));
-                packet4.MessageSetList.Add(new NMessageSet((UInt16)16549));
-                packet4.MessageSetList.Add(new NMessageSet((UInt16)16550));
-                packet4.MessageSetList.Add(new NMessageSet((UInt16)16564));
+                NPacket packet4 = NPacket.Create(dev.Address, NPacketType.Request, NDataType.DataRead, 17020, 0);
+                packet4.MessageSetList.Add(new NMessageSet(16548));
+                packet4.MessageSetList.Add(new NMessageSet(16549));
+                packet4.MessageSetList.Add(new NMessageSet(16550));
+                packet4.MessageSetList.Add(new NMessageSet(16564));
                 ServiceManager.CommunicationService.NSendAsync(packet4);
             }
         }
@@ -293,69 +293,69 @@ namespace TalbeNia.Service
         /// </summary>
         internal void UpdateAllHLtFsv()
         {
-            List<DeviceUnit> htUnits = FindDeviceUnits(NAddress.AddressClass.Indoor, "EhsLT");
-            foreach (DeviceUnit dev in htUnits)
+            List<DeviceUnit> ltUnits = FindDeviceUnits(NAddress.AddressClass.Indoor, "EhsLT");
+            foreach (DeviceUnit dev in ltUnits)
             {
-                NPacket packet0 = NPacket.Create(dev.Address, NPacketType.Request, NDataType.DataRead, (UInt16)16970, 0);
-                packet0.MessageSetList.Add(new NMessageSet((UInt16)16971));
-                packet0.MessageSetList.Add(new NMessageSet((UInt16)16972));
-                packet0.MessageSetList.Add(new NMessageSet((UInt16)16973));
-                packet0.MessageSetList.Add(new NMessageSet((UInt16)16974));
-                packet0.MessageSetList.Add(new NMessageSet((UInt16)16975));
-                packet0.MessageSetList.Add(new NMessageSet((UInt16)16976));
-                packet0.MessageSetList.Add(new NMessageSet((UInt16)16977));
-                packet0.MessageSetList.Add(new NMessageSet((UInt16)16978));
-                packet0.MessageSetList.Add(new NMessageSet((UInt16)16979));
-                packet0.MessageSetList.Add(new NMessageSet((UInt16)16980));
+                NPacket packet0 = NPacket.Create(dev.Address, NPacketType.Request, NDataType.DataRead, 16970, 0);
+                packet0.MessageSetList.Add(new NMessageSet(16971));
+                packet0.MessageSetList.Add(new NMessageSet(16972));
+                packet0.MessageSetList.Add(new NMessageSet(16973));
+                packet0.MessageSetList.Add(new NMessageSet(16974));
+                packet0.MessageSetList.Add(new NMessageSet(16975));
+                packet0.MessageSetList.Add(new NMessageSet(16976));
+                packet0.MessageSetList.Add(new NMessageSet(16977));
+                packet0.MessageSetList.Add(new NMessageSet(16978));
+                packet0.MessageSetList.Add(new NMessageSet(16979));
+                packet0.MessageSetList.Add(new NMessageSet(16980));
                 ServiceManager.CommunicationService.NSendAsync(packet0);
 
-                NPacket packet1 = NPacket.Create(dev.Address, NPacketType.Request, NDataType.DataRead, (UInt16)16981, 0);
-                packet1.MessageSetList.Add(new NMessageSet((UInt16)16982));
-                packet1.MessageSetList.Add(new NMessageSet((UInt16)16983));
-                packet1.MessageSetList.Add(new NMessageSet((UInt16)16984));
-                packet1.MessageSetList.Add(new NMessageSet((UInt16)16985));
-                packet1.MessageSetList.Add(new NMessageSet((UInt16)16531));
-                packet1.MessageSetList.Add(new NMessageSet((UInt16)16533));
-                packet1.MessageSetList.Add(new NMessageSet((UInt16)16534));
-                packet1.MessageSetList.Add(new NMessageSet((UInt16)16535));
-                packet1.MessageSetList.Add(new NMessageSet((UInt16)16992));
-                packet1.MessageSetList.Add(new NMessageSet((UInt16)16993));
-                packet1.MessageSetList.Add(new NMessageSet((UInt16)16994));
-                packet1.MessageSetList.Add(new NMessageSet((UInt16)16995));
+                NPacket packet1 = NPacket.Create(dev.Address, NPacketType.Request, NDataType.DataRead, 16981, 0);
+                packet1.MessageSetList.Add(new NMessageSet(16982));
+                packet1.MessageSetList.Add(new NMessageSet(16983));
+                packet1.MessageSetList.Add(new NMessageSet(16984));
+                packet1.MessageSetList.Add(new NMessageSet(16985));
+                packet1.MessageSetList.Add(new NMessageSet(16531));
+                packet1.MessageSetList.Add(new NMessageSet(16533));
+                packet1.MessageSetList.Add(new NMessageSet(16534));
+                packet1.MessageSetList.Add(new NMessageSet(16535));
+                packet1.MessageSetList.Add(new NMessageSet(16992));
+                packet1.MessageSetList.Add(new NMessageSet(16993));
+                packet1.MessageSetList.Add(new NMessageSet(16994));
+                packet1.MessageSetList.Add(new NMessageSet(16995));
                 ServiceManager.CommunicationService.NSendAsync(packet1);
 
-                NPacket packet2 = NPacket.Create(dev.Address, NPacketType.Request, NDataType.DataRead, (UInt16)16996, 0);
-                packet2.MessageSetList.Add(new NMessageSet((UInt16)16997));
-                packet2.MessageSetList.Add(new NMessageSet((UInt16)16536));
-                packet2.MessageSetList.Add(new NMessageSet((UInt16)16998));
-                packet2.MessageSetList.Add(new NMessageSet((UInt16)16999));
-                packet2.MessageSetList.Add(new NMessageSet((UInt16)17000));
-                packet2.MessageSetList.Add(new NMessageSet((UInt16)16537));
-                packet2.MessageSetList.Add(new NMessageSet((UInt16)16538));
-                packet2.MessageSetList.Add(new NMessageSet((UInt16)17001));
-                packet2.MessageSetList.Add(new NMessageSet((UInt16)17002));
-                packet2.MessageSetList.Add(new NMessageSet((UInt16)17003));
-                packet2.MessageSetList.Add(new NMessageSet((UInt16)16540));
+                NPacket packet2 = NPacket.Create(dev.Address, NPacketType.Request, NDataType.DataRead, 16996, 0);
+                packet2.MessageSetList.Add(new NMessageSet(16997));
+                packet2.MessageSetList.Add(new NMessageSet(16536));
+                packet2.MessageSetList.Add(new NMessageSet(16998));
+                packet2.MessageSetList.Add(new NMessageSet(16999));
+                packet2.MessageSetList.Add(new NMessageSet(17000));
+                packet2.MessageSetList.Add(new NMessageSet(16537));
+                packet2.MessageSetList.Add(new NMessageSet(16538));
+                packet2.MessageSetList.Add(new NMessageSet(17001));
+                packet2.MessageSetList.Add(new NMessageSet(17002));
+                packet2.MessageSetList.Add(new NMessageSet(17003));
+                packet2.MessageSetList.Add(new NMessageSet(16540));
                 ServiceManager.CommunicationService.NSendAsync(packet2);
 
-                NPacket packet3 = NPacket.Create(dev.Address, NPacketType.Request, NDataType.DataRead, (UInt16)16542, 0);
-                packet3.MessageSetList.Add(new NMessageSet((UInt16)17005));
-                packet3.MessageSetList.Add(new NMessageSet((UInt16)17006));
-                packet3.MessageSetList.Add(new NMessageSet((UInt16)17007));
-                packet3.MessageSetList.Add(new NMessageSet((UInt16)17011));
-                packet3.MessageSetList.Add(new NMessageSet((UInt16)17012));
-                packet3.MessageSetList.Add(new NMessageSet((UInt16)17013));
-                packet3.MessageSetList.Add(new NMessageSet((UInt16)17014));
-                packet3.MessageSetList.Add(new NMessageSet((UInt16)17017));
+                NPacket packet3 = NPacket.Create(dev.Address, NPacketType.Request, NDataType.DataRead, 16542, 0);
+                packet3.MessageSetList.Add(new NMessageSet(17005));
+                packet3.MessageSetList.Add(new NMessageSet(17006));
+                packet3.MessageSetList.Add(new NMessageSet(17007));
+                packet3.MessageSetList.Add(new NMessageSet(17011));
+                packet3.MessageSetList.Add(new NMessageSet(17012));
+                packet3.MessageSetList.Add(new NMessageSet(17013));
+                packet3.MessageSetList.Add(new NMessageSet(17014));
+                packet3.MessageSetList.Add(new NMessageSet(17017));
                 ServiceManager.CommunicationService.NSendAsync(packet3);
 
-                NPacket packet4 = NPacket.Create(dev.Address, NPacketType.Request, NDataType.DataRead, (UInt16)17018, 0);
-                packet4.MessageSetList.Add(new NMessageSet((UInt16)17019));
-                packet4.MessageSetList.Add(new NMessageSet((UInt16)17020));
-                packet4.MessageSetList.Add(new NMessageSet((UInt16)16548));
-                packet4.MessageSetList.Add(new NMessageSet((UInt16)16549));
-                packet4.MessageSetList.Add(new NMessageSet((UInt16)16550));
-                packet4.MessageSetList.Add(new NMessageSet((UInt16)16564));
+                NPacket packet4 = NPacket.Create(dev.Address, NPacketType.Request, NDataType.DataRead, 17018, 0);
+                packet4.MessageSetList.Add(new NMessageSet(17019));
+                packet4.MessageSetList.Add(new NMessageSet(17020));
+                packet4.MessageSetList.Add(new NMessageSet(16548));
+                packet4.MessageSetList.Add(new NMessageSet(16549));
+                packet4.MessageSetList.Add(new NMessageSet(16550));
+                packet4.MessageSetList.Add(new NMessageSet(16564));
                 ServiceManager.CommunicationService.NSendAsync(packet4);
             }
         }
@@ -416,64 +416,64 @@ namespace TalbeNia.Service
                 // Replies may come back in any order.
                 if (e.DataEntity.NSenderAddress.Class == NAddress.AddressClass.Indoor)
                 {
-                    NPacket packet1 = NPacket.Create(e.DataEntity.NSenderAddress, NPacketType.Request, NDataType.DataRead, (ushort)1026, 0);
-                    packet1.MessageSetList.Add(new NMessageSet((ushort)16937));
-                    ServiceManager.CommunicationService.NSendAsync(packet1);
+                    NPacket rmcAddressRead = NPacket.Create(e.DataEntity.NSenderAddress, NPacketType.Request, NDataType.DataRead, EEPROMWriteService.AddressRmcMessage, 0);
+                    rmcAddressRead.MessageSetList.Add(new NMessageSet(16937));
+                    ServiceManager.CommunicationService.NSendAsync(rmcAddressRead);
 
-                    NPacket packet2 = NPacket.Create(e.DataEntity.NSenderAddress, NPacketType.Request, NDataType.DataRead, (ushort)1543, new byte[10]);
-                    ServiceManager.CommunicationService.NSendAsync(packet2);
+                    NPacket serialNumberRead = NPacket.Create(e.DataEntity.NSenderAddress, NPacketType.Request, NDataType.DataRead, 1543, new byte[10]);
+                    ServiceManager.CommunicationService.NSendAsync(serialNumberRead);
 
-                    NPacket packet3 = NPacket.Create(e.DataEntity.NSenderAddress, NPacketType.Request, NDataType.DataRead, (ushort)1536, new byte[10]);
-                    ServiceManager.CommunicationService.NSendAsync(packet3);
+                    NPacket basicOptionRead = NPacket.Create(e.DataEntity.NSenderAddress, NPacketType.Request, NDataType.DataRead, 1536, new byte[10]);
+                    ServiceManager.CommunicationService.NSendAsync(basicOptionRead);
 
-                    NPacket packet4 = NPacket.Create(e.DataEntity.NSenderAddress, NPacketType.Request, NDataType.DataRead, (ushort)1537, new byte[10]);
-                    ServiceManager.CommunicationService.NSendAsync(packet4);
+                    NPacket installOptionRead = NPacket.Create(e.DataEntity.NSenderAddress, NPacketType.Request, NDataType.DataRead, 1537, new byte[10]);
+                    ServiceManager.CommunicationService.NSendAsync(installOptionRead);
 
-                    NPacket packet5 = NPacket.Create(e.DataEntity.NSenderAddress, NPacketType.Request, NDataType.DataRead, (ushort)1538, new byte[10]);
-                    ServiceManager.CommunicationService.NSendAsync(packet5);
+                    NPacket installOption2Read = NPacket.Create(e.DataEntity.NSenderAddress, NPacketType.Request, NDataType.DataRead, 1538, new byte[10]);
+                    ServiceManager.CommunicationService.NSendAsync(installOption2Read);
 
-                    NPacket packet6 = NPacket.Create(e.DataEntity.NSenderAddress, NPacketType.Request, NDataType.DataRead, (ushort)1539, new byte[10]);
-                    ServiceManager.CommunicationService.NSendAsync(packet6);
+                    NPacket cycleOptionRead = NPacket.Create(e.DataEntity.NSenderAddress, NPacketType.Request, NDataType.DataRead, 1539, new byte[10]);
+                    ServiceManager.CommunicationService.NSendAsync(cycleOptionRead);
                 }
                 else if (e.DataEntity.NSenderAddress.Class == NAddress.AddressClass.Outdoor)
                 {
-                    NPacket packet2 = NPacket.Create(e.DataEntity.NSenderAddress, NPacketType.Request, NDataType.DataRead, (ushort)1543, new byte[10]);
-                    ServiceManager.CommunicationService.NSendAsync(packet2);
+                    NPacket serialNumberRead = NPacket.Create(e.DataEntity.NSenderAddress, NPacketType.Request, NDataType.DataRead, 1543, new byte[10]);
+                    ServiceManager.CommunicationService.NSendAsync(serialNumberRead);
 
-                    NPacket packet3 = NPacket.Create(e.DataEntity.NSenderAddress, NPacketType.Request, NDataType.DataRead, (ushort)34305, new byte[1]);
-                    ServiceManager.CommunicationService.NSendAsync(packet3);
+                    NPacket inverterBootloaderInfoRead = NPacket.Create(e.DataEntity.NSenderAddress, NPacketType.Request, NDataType.DataRead, 34305, new byte[1]);
+                    ServiceManager.CommunicationService.NSendAsync(inverterBootloaderInfoRead);
 
-                    NPacket packet4 = NPacket.Create(e.DataEntity.NSenderAddress, NPacketType.Request, NDataType.DataRead, (ushort)34314, new byte[1]);
-                    ServiceManager.CommunicationService.NSendAsync(packet4);
+                    NPacket baseOptionRead = NPacket.Create(e.DataEntity.NSenderAddress, NPacketType.Request, NDataType.DataRead, 34314, new byte[1]);
+                    ServiceManager.CommunicationService.NSendAsync(baseOptionRead);
 
                     // The write is sent only to the main controller at set address 0, never to the
                     // other controllers.
                     if (e.DataEntity.NSenderAddress.SetAddress == 0)
                     {
-                        NPacket packet5 = NPacket.Create(e.DataEntity.NSenderAddress, NPacketType.Request, NDataType.DataWrite, (ushort)32914, Convert.ToInt32(1));
-                        ServiceManager.CommunicationService.NSendAsync(packet5);
+                        NPacket serviceToolConnectedWrite = NPacket.Create(e.DataEntity.NSenderAddress, NPacketType.Request, NDataType.DataWrite, 32914, 1);
+                        ServiceManager.CommunicationService.NSendAsync(serviceToolConnectedWrite);
                     }
 
-                    NPacket packet6 = NPacket.Create(e.DataEntity.NSenderAddress, NPacketType.Request, NDataType.DataRead, (ushort)33282, 0);
-                    packet6.MessageSetList.Add(new NMessageSet((ushort)33803));
-                    packet6.MessageSetList.Add(new NMessageSet((ushort)33804));
-                    ServiceManager.CommunicationService.NSendAsync(packet6);
+                    NPacket projectCodeRead = NPacket.Create(e.DataEntity.NSenderAddress, NPacketType.Request, NDataType.DataRead, 33282, 0);
+                    projectCodeRead.MessageSetList.Add(new NMessageSet(33803));
+                    projectCodeRead.MessageSetList.Add(new NMessageSet(33804));
+                    ServiceManager.CommunicationService.NSendAsync(projectCodeRead);
                 }
 
 
                 // Reads 1541 and 1544 go to every new unit, whatever its class, after the
                 // class-specific reads.
-                NPacket packet7 = NPacket.Create(e.DataEntity.NSenderAddress, NPacketType.Request, NDataType.DataRead, (ushort)1541, new byte[10]);
-                ServiceManager.CommunicationService.NSendAsync(packet7);
+                NPacket equipPositionRead = NPacket.Create(e.DataEntity.NSenderAddress, NPacketType.Request, NDataType.DataRead, 1541, new byte[10]);
+                ServiceManager.CommunicationService.NSendAsync(equipPositionRead);
 
-                NPacket packet8 = NPacket.Create(e.DataEntity.NSenderAddress, NPacketType.Request, NDataType.DataRead, (ushort)1544, new byte[10]);
-                ServiceManager.CommunicationService.NSendAsync(packet8);
+                NPacket mainMicomDbCodeRead = NPacket.Create(e.DataEntity.NSenderAddress, NPacketType.Request, NDataType.DataRead, 1544, new byte[10]);
+                ServiceManager.CommunicationService.NSendAsync(mainMicomDbCodeRead);
 
                 // Read 1548 is sent only to controllers, after the reads shared by all classes.
                 if (e.DataEntity.NSenderAddress.Class == NAddress.AddressClass.Outdoor)
                 {
-                    NPacket packet9 = NPacket.Create(e.DataEntity.NSenderAddress, NPacketType.Request, NDataType.DataRead, (ushort)1548, new byte[10]);
-                    ServiceManager.CommunicationService.NSendAsync(packet9);
+                    NPacket eepromDbCodeRead = NPacket.Create(e.DataEntity.NSenderAddress, NPacketType.Request, NDataType.DataRead, 1548, new byte[10]);
+                    ServiceManager.CommunicationService.NSendAsync(eepromDbCodeRead);
                 }
 
             }
@@ -493,7 +493,7 @@ namespace TalbeNia.Service
                 // "EhsLT" and 120-129 for "EhsHT", plus 130.
                 if(e.DataEntity.NumericValue >= 110 && e.DataEntity.NumericValue <= 130)
                 {
-                    NPacket pEhsModelName = NPacket.Create(e.DataEntity.NSenderAddress, NPacketType.Request, NDataType.DataRead, (ushort)16495, 0);
+                    NPacket pEhsModelName = NPacket.Create(e.DataEntity.NSenderAddress, NPacketType.Request, NDataType.DataRead, 16495, 0);
                     ServiceManager.CommunicationService.NSendAsync(pEhsModelName);
                 }
             }
@@ -588,10 +588,10 @@ namespace TalbeNia.Service
                         {
                             if (device.DataEntities.ContainsKey("VAR_in_model_information"))
                             {
-                                double temp = device.DataEntities["VAR_in_model_information"].NumericValue;
+                                double modelInformation = device.DataEntities["VAR_in_model_information"].NumericValue;
                                 // The bounds are inclusive: 120 to 129 for "EhsHT", and 110 to 119
                                 // for "EhsLT" below.
-                                if (temp >= 120 && temp <= 129)
+                                if (modelInformation >= 120 && modelInformation <= 129)
                                 {
                                     filteredList.Add(device);
                                 }
@@ -606,8 +606,8 @@ namespace TalbeNia.Service
                         {
                             if (device.DataEntities.ContainsKey("VAR_in_model_information"))
                             {
-                                double temp = device.DataEntities["VAR_in_model_information"].NumericValue;
-                                if (temp >= 110 && temp <= 119)
+                                double modelInformation = device.DataEntities["VAR_in_model_information"].NumericValue;
+                                if (modelInformation >= 110 && modelInformation <= 119)
                                 {
                                     filteredList.Add(device);
                                 }

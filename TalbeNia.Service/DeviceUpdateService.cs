@@ -10,6 +10,7 @@ using TalbeNia.Shared.NASA;
 using TalbeNia.Service;
 using TalbeNia.Shared.IO;
 using TalbeNia.Communicator.NASA;
+using Communicator.Service;
 
 namespace TalbeNia.Service
 {
@@ -112,17 +113,17 @@ namespace TalbeNia.Service
             #region CheckPreProcessingError
             // Units that failed to enter download mode are already marked Failed. If none is left
             // Processing, the download is abandoned before the image is converted.
-            Boolean _iswaitting = true;
+            Boolean noUnitProcessing = true;
             foreach (DeviceUpdateItemInfo item in _targetAddressList)
             {
                 if (item.Status == DeviceUpdateItemInfo.DownloadStatus.Processing)
                 {
-                    _iswaitting = false;
+                    noUnitProcessing = false;
                     break;
                 }
             }
 
-            if (_iswaitting)
+            if (noUnitProcessing)
             {
                 NetworkStartAll();
                 _updateWorker.ReportProgress(-1, LocalText.GetInstance().GetAppText("DlgSWUpdate_FailDownload"));
@@ -156,17 +157,17 @@ namespace TalbeNia.Service
 
             // Blocks are DATA_PAYLOAD_SIZE (1024) bytes and a partial tail counts as one more:
             // 2500 bytes gives 2 full blocks plus 452 left over, so packageCount = 3.
-            Int32 etcPackageCount = bufferArrary.Length % DATA_PAYLOAD_SIZE;
+            Int32 remainderBytes = bufferArrary.Length % DATA_PAYLOAD_SIZE;
             Int32 packageCount = bufferArrary.Length / DATA_PAYLOAD_SIZE;
 
-            if (etcPackageCount != 0)
+            if (remainderBytes != 0)
                 packageCount++;
             #endregion
 
             #region DataBlock Transmition
             for (var p = 0; p < packageCount; p++)
             {
-                var messageSet = new NMessageSet((UInt16)0x2600);
+                var messageSet = new NMessageSet(0x2600);
                 messageSet.Structure = GenerateDataMsg(p, DATA_PAYLOAD_SIZE, bufferArrary);
 
                 NPacket packet = null;
@@ -219,7 +220,7 @@ namespace TalbeNia.Service
                 // Each unit still Processing is sent the checksum of the same buffer that was
                 // broadcast. A reply value of 1 is taken as a match. A timeout, an empty reply or
                 // any other value fails only that unit, and the loop goes on to the next one.
-                var packet = NPacket.Create(device.Address, NPacketType.Download, NDataType.Write, (UInt16)0x2200, (Int32)_crcCalculator.ComputeChecksum(bufferArrary));
+                var packet = NPacket.Create(device.Address, NPacketType.Download, NDataType.Write, 0x2200, _crcCalculator.ComputeChecksum(bufferArrary));
 
                 packet.TimeOut = 1000;
                 packet.SkipPreamble = true;
@@ -376,16 +377,16 @@ namespace TalbeNia.Service
 
             errorMessage = String.Empty;
 
-            NAddress updateAdr = null;
+            NAddress gatewayMainAddress = null;
             // When the gateway's set-0 unit was not itself a target, it is reset back to normal
             // silent mode here. TryResetWithRoleAssign had switched it into gateway mode.
             if ((_targetAddressList[0].Address.Class == NAddress.AddressClass.Outdoor) &&
                 (_targetAddressList[0].Address.SetAddress != 0) )
             {
-                updateAdr = _targetAddressList[0].Address.Clone();
-                updateAdr.SetAddress = 0x00;
+                gatewayMainAddress = _targetAddressList[0].Address.Clone();
+                gatewayMainAddress.SetAddress = 0x00;
 
-                ServiceManager.CommunicationService.ResetDevice(updateAdr, ResetType.SystemResetNormalSilentMode);
+                ServiceManager.CommunicationService.ResetDevice(gatewayMainAddress, ResetType.SystemResetNormalSilentMode);
                 Thread.Sleep(1000);
             }
 
@@ -412,13 +413,13 @@ namespace TalbeNia.Service
                 // The same message 0x200E is sent with value 2 before the download and 0 after it.
                 // The result is not checked, so this method always returns true.
                 if (isDirectReset)
-                    packet = NPacket.Create(adr, NPacketType.Download, NDataType.Notification, (UInt16)0x200E, 0);
+                    packet = NPacket.Create(adr, NPacketType.Download, NDataType.Notification, 0x200E, 0);
                 else
-                    packet = NPacket.Create(adr, NPacketType.Download, NDataType.Notification, (UInt16)0x200E, 2);
+                    packet = NPacket.Create(adr, NPacketType.Download, NDataType.Notification, 0x200E, 2);
                 
                 packet.TimeOut = 1000;
                 packet.Command.IsTryOnce = true;
-                CrpResult tresult = ServiceManager.CommunicationService.NSend(packet);
+                CrpResult result = ServiceManager.CommunicationService.NSend(packet);
             }
             return true;
         }
@@ -486,20 +487,20 @@ namespace TalbeNia.Service
             }
 
             Thread.Sleep(500);
-            ResetType type2;
+            ResetType readBackMode;
             foreach (DeviceUpdateItemInfo device in _targetAddressList)
             {
                 if (device.Status != DeviceUpdateItemInfo.DownloadStatus.Processing)
                     continue;
 
-                if (!TryReadDownloadMode(device.Address, out type2))
+                if (!TryReadDownloadMode(device.Address, out readBackMode))
                 {
                     device.Status = DeviceUpdateItemInfo.DownloadStatus.Failed;
                     device.Message = LocalText.GetInstance().GetAppText("DlgSWUpdate_NoAckDownloadMode");
                     continue;
                 }
 
-                if (type2 != ResetType.SystemResetEraseData)
+                if (readBackMode != ResetType.SystemResetEraseData)
                 {
                     device.Status = DeviceUpdateItemInfo.DownloadStatus.Failed;
                     device.Message = LocalText.GetInstance().GetAppText("DlgSWUpdate_FailChangeDownloadMode");
@@ -515,7 +516,7 @@ namespace TalbeNia.Service
         private Boolean TryReadDownloadMode(NAddress target, out ResetType resetType)
         {
             resetType = ResetType.Undefined;
-            NPacket packet = NPacket.Create(target, NPacketType.Download, NDataType.Read, (UInt16)0x200C, 0);
+            NPacket packet = NPacket.Create(target, NPacketType.Download, NDataType.Read, CommunicationService.ResetModeMessage, 0);
             packet.TimeOut = 1000;
             packet.SkipPreamble = true;
 
@@ -528,7 +529,7 @@ namespace TalbeNia.Service
             if (result.ResponsePacket.MessageSetList == null || result.ResponsePacket.MessageSetList.Count != 1)
                 return false;
 
-            if (result.ResponsePacket.MessageSetList[0].MessageNumber != 0x200C)
+            if (result.ResponsePacket.MessageSetList[0].MessageNumber != CommunicationService.ResetModeMessage)
                 return false;
 
             resetType = (ResetType)result.ResponsePacket.MessageSetList[0].MsgValue;
@@ -551,15 +552,15 @@ namespace TalbeNia.Service
 
         private Byte[] GenerateDataMsg(Int32 segment, Int32 defaultSegmentSize, Byte[] data)
         {
-            Int32 targetBytes = segment * defaultSegmentSize;
+            Int32 offset = segment * defaultSegmentSize;
             Int32 sendBufferSize;
 
             // The last segment is shortened to the bytes remaining, so a 2500-byte buffer yields
             // segments of 1024, 1024 and 452 bytes.
-            if ((data.Length - targetBytes) >= defaultSegmentSize)
+            if ((data.Length - offset) >= defaultSegmentSize)
                 sendBufferSize = defaultSegmentSize;
             else
-                sendBufferSize = data.Length - targetBytes;
+                sendBufferSize = data.Length - offset;
 
             Byte[] sendBuffer = new Byte[sendBufferSize];
 

@@ -286,8 +286,7 @@ namespace TalbeNia.Service
 
 		private void newGadget_GadgetEntityAdded(object sender, GagetEntityEventArgs e)
 		{
-			GadgetEntity addedValue = e.Value;
-			OnGagetValueEntityAdded(addedValue);
+			OnGagetValueEntityAdded(e.Value);
 		}		
 
 		private string GetThisLocaleText( XmlNodeList elementList )

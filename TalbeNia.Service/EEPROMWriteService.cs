@@ -15,8 +15,8 @@ namespace TalbeNia.Service
 	/// </summary>
 	public class EEPROMWriteService
 	{
-		private const ushort AddressMainMessage = 0x0401;
-		private const ushort AddressRmcMessage = 0x0402;
+		public const ushort AddressMainMessage = 0x0401;
+		public const ushort AddressRmcMessage = 0x0402;
 
 		private Queue<AddressChangeTask> _addressChangeTasks = new Queue<AddressChangeTask>();
 		private bool _isWorking = false;

@@ -22,23 +22,23 @@ namespace TalbeNia.Service
 		
 		// 파일이름을 처리하기 위한 필드들
         private string _filePath;
-        private string _origFileName;
-        private string _updatedFileName;
+        private string _origFilePath;
+        private string _updatedFilePath;
         private FileStream _readOnlyFileLock;
 		public string TrendDataFileName
 		{
-			get { return _updatedFileName; }
+			get { return _updatedFilePath; }
 			set
 			{
                 // The setter inserts "_" plus the value before the last extension, so "a.xls" with
                 // "2" becomes "a_2.xls"; it needs a file name with a dot, and each set appends
                 // again to the current name.
-                string[] names = _updatedFileName.Split('.');
-				int dotIndex = _updatedFileName.LastIndexOf(".");
+                string[] names = _updatedFilePath.Split('.');
+				int dotIndex = _updatedFilePath.LastIndexOf(".");
                 // _filePath is left unchanged here, so the workbook keeps saving under the
                 // original name until MoveFile renames it.
-                _updatedFileName = _updatedFileName.Substring(0, dotIndex); 
-				_updatedFileName = _updatedFileName + "_" + value + "." +  names[names.Length-1];
+                _updatedFilePath = _updatedFilePath.Substring(0, dotIndex); 
+				_updatedFilePath = _updatedFilePath + "_" + value + "." +  names[names.Length-1];
 			}
 		}
 
@@ -84,8 +84,8 @@ namespace TalbeNia.Service
 			// 파일 이름 정보에 대한 필드를 별도로 가지게 수정
 			string fileName = IOPath.GenerateFileName(info.ModelName, "xls", "Trend", false);
 			_filePath = baseDir + "\\" + fileName;
-            _origFileName = _filePath;
-            _updatedFileName = _filePath;
+            _origFilePath = _filePath;
+            _updatedFilePath = _filePath;
 
 			// 문맥 배포 정보에 따라서 정렬하기 위한 필드의 생성
 			_sortedSheets = new SortedList<string, XLSheet>( new SheetCompare() );
@@ -107,11 +107,11 @@ namespace TalbeNia.Service
             // The interval is configured in seconds and converted to milliseconds, so 2.5 becomes
             // 2500; one set through Interval stands instead.
             _timer.Interval = _interval > 0 ? _interval * 1000 : (int)(ServiceManager.ConfigService.GetExcelRecordInterval() * 1000);
-			_timer.Tick += new EventHandler(_winTimer_Tick);
+			_timer.Tick += new EventHandler(_timer_Tick);
 			_timer.Start();
 		}
 
-		private void _winTimer_Tick(object sender, EventArgs e)
+		private void _timer_Tick(object sender, EventArgs e)
 		{
 			// When no devices are connected, the row counter and the save countdown do not
 			// advance.
@@ -273,7 +273,7 @@ namespace TalbeNia.Service
 
 			// 타이머 이벤트 제거
 			_timer.Stop();
-			_timer.Tick -= new EventHandler(_winTimer_Tick);
+			_timer.Tick -= new EventHandler(_timer_Tick);
 
 			if (_readOnlyFileLock != null)
 			{
@@ -330,8 +330,7 @@ namespace TalbeNia.Service
 
 		private void DeviceUnitService_DeviceAdded(object sender, DeviceAddedEventArgs e)
 		{
-			DeviceUnit device = e.Device;
-			ApplyNewDevice(device);
+			ApplyNewDevice(e.Device);
 		}
 
 		private void ServiceManager_ServiceStateChanged(object sender, ServiceStateEventArgs e)
@@ -385,10 +384,10 @@ namespace TalbeNia.Service
         /// </summary>
         public void MoveFile()
         {
-            FileInfo origInfo = new FileInfo(_origFileName);
-            if (File.Exists(_origFileName))
+            FileInfo origInfo = new FileInfo(_origFilePath);
+            if (File.Exists(_origFilePath))
             {
-                origInfo.MoveTo(_updatedFileName);
+                origInfo.MoveTo(_updatedFilePath);
             }
         }
 

@@ -208,8 +208,7 @@ namespace TalbeNia.Service
                 if(row.ProtocolID != string.Empty && row.ProtocolID.Contains("#"))
                 {
                     ServiceManager.ReservedWordService.RegisterEntity(row.ProtocolID);
-                    string value = GetOptionData(row.ProtocolID);
-                    row.Value = value;
+                    row.Value = GetOptionData(row.ProtocolID);
                 }
             }
 
@@ -253,8 +252,7 @@ namespace TalbeNia.Service
                 {
                     if (e.DataEntity.ID == row.ProtocolID)
                     {
-                        int setAddress = (int)e.DataEntity.NSenderAddress.SetAddress;
-                        switch (setAddress)
+                        switch (e.DataEntity.NSenderAddress.SetAddress)
                         {
                             case 0:
                                 row._0 = e.DataEntity.TextValue;
@@ -493,27 +491,27 @@ namespace TalbeNia.Service
         /// </summary>
         public int GetCompCapacity()
         {
-            int CompCapacity = 0;
+            int maxCompCapacity = 0;
             foreach (DataColumn column in _testRunResultDataSet.TestRunResultTable.Columns)
             {
                 if (column.ColumnName.IsNumber())
                 {
                     int compCapacity = 0;
-                    string strIdu = GetOutdoorData(Convert.ToInt32(column.ColumnName), "807");
-                    if (strIdu.IsNumber())
+                    string capacityText = GetOutdoorData(Convert.ToInt32(column.ColumnName), "807");
+                    if (capacityText.IsNumber())
                     {
-                        compCapacity = Convert.ToInt32(strIdu);
+                        compCapacity = Convert.ToInt32(capacityText);
                     }
 
-                    if (compCapacity > CompCapacity)
+                    if (compCapacity > maxCompCapacity)
                     {
-                        CompCapacity = compCapacity;
+                        maxCompCapacity = compCapacity;
                     }
 
                 }
             }
 
-            return CompCapacity;
+            return maxCompCapacity;
         }
 
 
@@ -536,10 +534,10 @@ namespace TalbeNia.Service
         /// </summary>
         private string ConvertToDecimal(string hexAddr)
         {
-            string[] temp = hexAddr.Split('.');
-            string decAddr = temp[0];
-            decAddr = decAddr + "." + int.Parse(temp[1], System.Globalization.NumberStyles.HexNumber).ToString("D2");
-            decAddr = decAddr + "." + int.Parse(temp[2], System.Globalization.NumberStyles.HexNumber).ToString("D2");
+            string[] parts = hexAddr.Split('.');
+            string decAddr = parts[0];
+            decAddr = decAddr + "." + int.Parse(parts[1], System.Globalization.NumberStyles.HexNumber).ToString("D2");
+            decAddr = decAddr + "." + int.Parse(parts[2], System.Globalization.NumberStyles.HexNumber).ToString("D2");
 
             return decAddr;
         }
@@ -694,8 +692,7 @@ namespace TalbeNia.Service
         private string GetAddress(string name)
         {
             int idx = name.IndexOf(" ");
-            string addr = name.Substring(idx + 1, name.Length - idx - 1);
-            return addr;
+            return name.Substring(idx + 1, name.Length - idx - 1);
         }
     }
 }
