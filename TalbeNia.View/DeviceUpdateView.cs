@@ -51,7 +51,7 @@ namespace TalbeNia.View
             ServiceManager.DeviceUnitService.DeviceAdded += new EventHandler<DeviceAddedEventArgs>(DeviceUnitService_DeviceAdded);
         }
 
-        private void textBox1_TextChanged(object sender, EventArgs e)
+        private void _uiFilePath_TextChanged(object sender, EventArgs e)
         {
 
         }
@@ -77,9 +77,9 @@ namespace TalbeNia.View
             // "1F" becomes "31", so it shows "20.10.31". Text that is too short or not hex makes
             // Substring or int.Parse throw.
             String _strAddr = thisDevice.Address.ToString();
-            String firstByte = _strAddr.Substring(_strAddr.LastIndexOf(".") + 1, 2);
-            String secondByte = _strAddr.Substring(_strAddr.IndexOf(".") + 1, 2);
-            _strAddr = _strAddr.Substring(0, 3) + ConvertToDecimal(secondByte) + "." + ConvertToDecimal(firstByte);
+            String setAddressHex = _strAddr.Substring(_strAddr.LastIndexOf(".") + 1, 2);
+            String channelHex = _strAddr.Substring(_strAddr.IndexOf(".") + 1, 2);
+            _strAddr = _strAddr.Substring(0, 3) + ConvertToDecimal(channelHex) + "." + ConvertToDecimal(setAddressHex);
             addItem.Value = _strAddr;
             // The key, not the display text, identifies a device. It is used by the duplicate
             // check below and by the row lookup in UpdateList.
@@ -114,8 +114,7 @@ namespace TalbeNia.View
         /// </summary>
         private String ConvertToDecimal(String addr)
         {
-            int tempAdd = int.Parse(addr, System.Globalization.NumberStyles.HexNumber);
-            return tempAdd.ToString("D2");
+            return int.Parse(addr, System.Globalization.NumberStyles.HexNumber).ToString("D2");
         }
 
         /// <summary>
@@ -236,7 +235,7 @@ namespace TalbeNia.View
                 NAddress.AllBroadCast,
                 NPacketType.Read,
                 NDataType.OBJECT,
-                0x401,
+                EEPROMWriteService.AddressMainMessage,
                 0);
             // Sent asynchronously, so Load returns without waiting for any reply.
             ServiceManager.CommunicationService.NSendAsync(packet);
@@ -522,7 +521,7 @@ namespace TalbeNia.View
             this._uiFilePath.Name = "_uiFilePath";
             this._uiFilePath.Size = new System.Drawing.Size(381, 21);
             this._uiFilePath.TabIndex = 2;
-            this._uiFilePath.TextChanged += new System.EventHandler(this.textBox1_TextChanged);
+            this._uiFilePath.TextChanged += new System.EventHandler(this._uiFilePath_TextChanged);
             // 
             // label2
             // 

@@ -13,7 +13,7 @@ namespace TalbeNia.View
 {
     public class EmptyRoomControlDialog : Form
     {
-        private bool _isTempUnit;
+        private bool _isCelsius;
         private ListView _uiDeviceListView;
         private Button _uiCloseButton;
         public Button _uiApplyButton;
@@ -31,7 +31,7 @@ namespace TalbeNia.View
         private Label _uiEmptyRoomControlLabel;
         private Label _uiFanSpeedLabel;
         private CheckBox _checkBox_SelectAll;
-        Dictionary<int, DeviceUnit> _foundOutdoorUnits = new Dictionary<int, DeviceUnit>();
+        Dictionary<int, DeviceUnit> _foundIndoorUnits = new Dictionary<int, DeviceUnit>();
 
         /// <summary>
         /// When false, newly found units are registered but are not shown until a later refresh.
@@ -53,7 +53,7 @@ namespace TalbeNia.View
             foreach (DeviceUnit device in devices)
             {
                 // Dictionary.Add throws if the service returns the same Key twice.
-                _foundOutdoorUnits.Add(device.Address.Key, device);
+                _foundIndoorUnits.Add(device.Address.Key, device);
                 device.EntityUpdated += new EventHandler<DataEntityEventArgs>(DeviceEntityUpdated);
                 UpdateListViewItem(device, "", 0);
             }
@@ -62,9 +62,9 @@ namespace TalbeNia.View
             // True means Celsius. It decides both the range check and whether the value is
             // converted before sending.
             if (ServiceManager.ConfigService.CurrentMetric.Temperature == MeasureType.temperatureC)
-                _isTempUnit = true;
+                _isCelsius = true;
             else
-                _isTempUnit = false;
+                _isCelsius = false;
 
             //language Setting
 			Text = LocalText.GetInstance().GetAppText("EmptyRoomControl");
@@ -103,12 +103,12 @@ namespace TalbeNia.View
                 // last '.', each turned into two-digit decimal. Example: "xx.1A.0F" becomes
                 // "xx.26.15". Rows are matched by this text, so it must stay identical to the one
                 // built in UpdateListViewItem.
-                String str = device.Address.ToString();
-                String chAdd1 = str.Substring(str.LastIndexOf(".") + 1, 2);
-                String chAdd2 = str.Substring(str.IndexOf(".") + 1, 2);
-                str = str.Substring(0, 3) + ConvertToDecimal(chAdd2) + "." + ConvertToDecimal(chAdd1);
+                String addressText = device.Address.ToString();
+                String setAddressHex = addressText.Substring(addressText.LastIndexOf(".") + 1, 2);
+                String channelHex = addressText.Substring(addressText.IndexOf(".") + 1, 2);
+                addressText = addressText.Substring(0, 3) + ConvertToDecimal(channelHex) + "." + ConvertToDecimal(setAddressHex);
                 
-                if (item.Text == str)
+                if (item.Text == addressText)
                 {
                     foreach (ListViewItem.ListViewSubItem subItem in item.SubItems)
                     {
@@ -143,11 +143,11 @@ namespace TalbeNia.View
             if (targetItem == null)
             {
                 targetItem = new ListViewItem();
-                String str = device.Address.ToString();
-                String chAdd1 = str.Substring(str.LastIndexOf(".") + 1, 2);
-                String chAdd2 = str.Substring(str.IndexOf(".") + 1, 2);
-                str = str.Substring(0, 3) + ConvertToDecimal(chAdd2) + "." + ConvertToDecimal(chAdd1);  
-                targetItem.Text = str;
+                String addressText = device.Address.ToString();
+                String setAddressHex = addressText.Substring(addressText.LastIndexOf(".") + 1, 2);
+                String channelHex = addressText.Substring(addressText.IndexOf(".") + 1, 2);
+                addressText = addressText.Substring(0, 3) + ConvertToDecimal(channelHex) + "." + ConvertToDecimal(setAddressHex);  
+                targetItem.Text = addressText;
                 
                 targetItem.Tag = device.Address;
 
@@ -191,9 +191,9 @@ namespace TalbeNia.View
             {
                 // Skips devices that are already listed, so a repeated DeviceAdded event neither
                 // adds a second row nor subscribes EntityUpdated twice.
-                if (_foundOutdoorUnits.ContainsKey(e.Device.Address.Key) == false)
+                if (_foundIndoorUnits.ContainsKey(e.Device.Address.Key) == false)
                 {
-                    _foundOutdoorUnits.Add(e.Device.Address.Key, e.Device);
+                    _foundIndoorUnits.Add(e.Device.Address.Key, e.Device);
 
                     e.Device.EntityUpdated += new EventHandler<DataEntityEventArgs>(DeviceEntityUpdated);
                     if (_deviceUnitUpdateWhenAdd)
@@ -264,18 +264,18 @@ namespace TalbeNia.View
             Int32 iFinalSettingData;
         	double uiSetTemp;
             NPacket packet = null;
-            NPacket packet2 = null;
+            NPacket disablePacket = null;
             CrpResult ret = null;
-            CrpResult ret2 = null;
+            CrpResult disableResult = null;
 
             if (!_uiRadioUsed.Checked)
             {
                 // Disabling sends only 0x40BD = 0. Mode, fan and temperature are left untouched on
                 // the unit.
-                packet2 = NPacket.Create(nAddress, NPacketType.OperationControl, NDataType.SingleVariable, 0x40BD, 0);
+                disablePacket = NPacket.Create(nAddress, NPacketType.OperationControl, NDataType.SingleVariable, 0x40BD, 0);
                 
-                ret2 = ServiceManager.CommunicationService.NSend(packet2);
-                if (ret2.State != CrpState.Success)
+                disableResult = ServiceManager.CommunicationService.NSend(disablePacket);
+                if (disableResult.State != CrpState.Success)
                 {
                     // This returns after a failed disable, but Apply keeps looping over the
                     // remaining checked units, so one message box can appear per failing unit.
@@ -315,13 +315,13 @@ namespace TalbeNia.View
                         break;
                 }
 
-                uiSetTemp = Convert.ToDouble(_uiTempTextBox.Text.ToString());
-                if (!_isTempUnit)
+                uiSetTemp = Convert.ToDouble(_uiTempTextBox.Text);
+                if (!_isCelsius)
                 {
-                    double tempF = Metric.Convert(MeasureType.temperatureF, MeasureType.temperatureC, uiSetTemp);
+                    double setTempCelsius = Metric.Convert(MeasureType.temperatureF, MeasureType.temperatureC, uiSetTemp);
                     // The device always receives Celsius. A °F entry is converted first and then
                     // scaled by 10, so 77 °F becomes 25 °C, which is sent as 250 before the shift.
-                    iFinalSettingData_temp = Convert.ToInt32(tempF * 10) << 16;
+                    iFinalSettingData_temp = Convert.ToInt32(setTempCelsius * 10) << 16;
                 }
                 else
                 {
@@ -375,8 +375,8 @@ namespace TalbeNia.View
                 }
                 // The KeyPress filter allows only up to three digits, so the text normally parses
                 // as a whole number from 0 to 999.
-                double setTemp = Convert.ToDouble(this._uiTempTextBox.Text.ToString());
-                if (_isTempUnit)  //Celsius
+                double setTemp = Convert.ToDouble(this._uiTempTextBox.Text);
+                if (_isCelsius)  //Celsius
                 {
                     // Index 4 is Heat, which allows a lower minimum: 16–30 °C instead of 18–30 °C.
                     if (_uiOperationComboBox.SelectedIndex == 4) // Heat
@@ -429,17 +429,15 @@ namespace TalbeNia.View
         {
             if (_checkBox_SelectAll.Checked == true)
             {
-                foreach (object list in this._uiDeviceListView.Items)
+                foreach (ListViewItem item in this._uiDeviceListView.Items)
                 {
-                    ListViewItem item = (ListViewItem)list;
                     item.Checked = true;
                 }
             }
             else
             {
-                foreach (object list in this._uiDeviceListView.Items)
+                foreach (ListViewItem item in this._uiDeviceListView.Items)
                 {
-                    ListViewItem item = (ListViewItem)list;
                     item.Checked = false;
                 }
             }
@@ -482,7 +480,7 @@ namespace TalbeNia.View
         protected override void OnFormClosed(FormClosedEventArgs e)
         {
             ServiceManager.DeviceUnitService.DeviceAdded -= new EventHandler<DeviceAddedEventArgs>(DeviceUnitService_DeviceAdded);
-            foreach (DeviceUnit device in _foundOutdoorUnits.Values)
+            foreach (DeviceUnit device in _foundIndoorUnits.Values)
                 device.EntityUpdated -= new EventHandler<DataEntityEventArgs>(DeviceEntityUpdated);
             base.OnFormClosed(e);
         }

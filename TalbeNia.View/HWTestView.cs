@@ -49,11 +49,9 @@ namespace TalbeNia.View
                 // Device가 Indoor라면 Combobox에 추가
                 if (deviceUnit.Address.Class == NAddress.AddressClass.Indoor)
                 {
-                    SelectedIndoor _foundIndoor = new SelectedIndoor(deviceUnit.Address);
+                    _foundIndoorUnits.Add(deviceUnit.Address.Key, new SelectedIndoor(deviceUnit.Address));
 
-                    _foundIndoorUnits.Add(deviceUnit.Address.Key, _foundIndoor);
-
-                    AddListViewItem(deviceUnit);
+                    AddIndoorComboItem(deviceUnit);
                 }
                 else if (deviceUnit.Address.Class == NAddress.AddressClass.Outdoor)
                 { 
@@ -62,7 +60,7 @@ namespace TalbeNia.View
             }
         }
 
-        private void AddListViewItem(DeviceUnit device)
+        private void AddIndoorComboItem(DeviceUnit device)
         {
             _uiDeviceListCombo.Items.Add(device);
         }
@@ -89,7 +87,7 @@ namespace TalbeNia.View
         /// </summary>
         private void _uiButtonCancel_Click(object sender, EventArgs e)
         {
-            NPacket packet = NPacket.Create(NAddress.SetBoradCast, NPacketType.Setting, NDataType.Request, (ushort)NAddress.InstansNumber.HWInfo, (int)0);
+            NPacket packet = NPacket.Create(NAddress.SetBoradCast, NPacketType.Setting, NDataType.Request, (ushort)NAddress.InstansNumber.HWInfo, 0);
 
             ServiceManager.CommunicationService.NSend(packet);
 
@@ -101,9 +99,7 @@ namespace TalbeNia.View
         /// </summary>
         private int ExtractControlLevel(int data)
         {
-            int result = data & 0xFF;
-
-            return (result);
+            return data & 0xFF;
         }
 
         /// <summary>
@@ -111,9 +107,7 @@ namespace TalbeNia.View
         /// </summary>
         private int ExtractSettingLevel(int data)
         {
-            int result = (data & 0xFF00) >> 8;
-
-            return (result);
+            return (data & 0xFF00) >> 8;
         }
 
         /// <summary>
@@ -122,9 +116,7 @@ namespace TalbeNia.View
         /// </summary>
         private int ExtractValue(int data)
         {
-            int result = (int)((data & 0xFFFF0000) >> 16);
-
-            return (result);
+            return (int)((data & 0xFFFF0000) >> 16);
         }
 
         /// <summary>
@@ -149,10 +141,9 @@ namespace TalbeNia.View
 
             if (currentSelectedButton == this._uiApplyLouver)
             {                 
-                string text = this._uiLouverCombo.Text;
                 // Swing positions map to enum values 0 to 3 on instance 16401. These case strings
                 // must match the combo item text from the resources exactly.
-                switch (text)
+                switch (this._uiLouverCombo.Text)
                 {
                     case "Swing Off":
                        packet = NPacket.Create(selectedDeviceUnit.Address, NPacketType.Setting, NDataType.Enum, 16401, 0);
@@ -170,10 +161,9 @@ namespace TalbeNia.View
             }
             else if (currentSelectedButton == this._uiApplyFan)
             {
-                string text = this._uiFanCombo.Text;
                 // Fan speeds map to enum values on instance 16390, with Off sent as 254. The case
                 // strings must match the localized combo item text.
-                switch (text)
+                switch (this._uiFanCombo.Text)
                 {
                     case "Auto":
                        packet = NPacket.Create(selectedDeviceUnit.Address, NPacketType.Setting, NDataType.Enum, 16390, 0);
@@ -198,8 +188,7 @@ namespace TalbeNia.View
             }
             else if (currentSelectedButton == this._uiApplyDrain)
             {                 
-                 string value = this._uiLouverCombo.Text;
-                switch (value)
+                switch (this._uiLouverCombo.Text)
                 {
                     case "Swing Off":
                        packet = NPacket.Create(selectedDeviceUnit.Address, NPacketType.Setting, NDataType.Enum, 16401, 0);
@@ -217,8 +206,7 @@ namespace TalbeNia.View
             }
             else if (currentSelectedButton == this._uiApplyVent)
             {                
-                 string ventilationText = this._uiLouverCombo.Text;
-                switch (ventilationText)
+                switch (this._uiLouverCombo.Text)
                 {
                     case "Swing Off":
                        packet = NPacket.Create(selectedDeviceUnit.Address, NPacketType.Setting, NDataType.Enum, 16401, 0);
@@ -236,8 +224,7 @@ namespace TalbeNia.View
             }
             else if (currentSelectedButton == this._uiApplySPI)
             {  
-                   string text= this._uiLouverCombo.Text;
-                switch (text)
+                switch (this._uiLouverCombo.Text)
                 {
                     case "Swing Off":
                        packet = NPacket.Create(selectedDeviceUnit.Address, NPacketType.Setting, NDataType.Enum, 16401, 0);
@@ -289,7 +276,7 @@ namespace TalbeNia.View
         {
             // Announces the test session to the broadcast address with HWInfo value 4. Closing
             // through the Close button sends the same instance with value 0.
-            NPacket packet = NPacket.Create(NAddress.SetBoradCast, NPacketType.Setting, NDataType.Request, (ushort)NAddress.InstansNumber.HWInfo, (int)4);
+            NPacket packet = NPacket.Create(NAddress.SetBoradCast, NPacketType.Setting, NDataType.Request, (ushort)NAddress.InstansNumber.HWInfo, 4);
 
             ServiceManager.CommunicationService.NSend(packet);
 

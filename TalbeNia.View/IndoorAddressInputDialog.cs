@@ -135,7 +135,7 @@ namespace TalbeNia.View
             if (_addressList == null)
             {
                 // Same form as RawDataView's RMC cells, e.g. "1a" becomes "1A".
-                _setAddress = ((int)address).ToString("x").ToUpper();
+                _setAddress = address.ToString("x").ToUpper();
             }
             else
             {

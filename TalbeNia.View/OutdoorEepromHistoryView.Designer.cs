@@ -27,7 +27,7 @@ namespace TalbeNia.View
 			this._uiAbnormalHistoryButton.TabIndex = 0;
 			this._uiAbnormalHistoryButton.Text = "Start";
 			this._uiAbnormalHistoryButton.UseVisualStyleBackColor = true;
-			this._uiAbnormalHistoryButton.Click += new System.EventHandler(this.button1_Click);
+			this._uiAbnormalHistoryButton.Click += new System.EventHandler(this._uiAbnormalHistoryButton_Click);
 			// 
 			// _messageLabel
 			// 

@@ -38,8 +38,7 @@ namespace TalbeNia.View
             }
             else
             {
-                string message = e.UserState as string;
-                this._messageLabel.Text = message;
+                this._messageLabel.Text = e.UserState as string;
             }
              
         }
@@ -54,7 +53,7 @@ namespace TalbeNia.View
 		/// Each click starts another request. The button is never disabled, so repeated clicks
 		/// issue repeated requests.
 		/// </summary>
-		private void button1_Click(object sender, EventArgs e)
+		private void _uiAbnormalHistoryButton_Click(object sender, EventArgs e)
 		{
             _service.RequestAdbormalDataHistory(EepromHistoryOperation.ErrorCycle); 
         }

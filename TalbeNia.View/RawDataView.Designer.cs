@@ -122,7 +122,7 @@ namespace TalbeNia.View
             this._uiView.TabIndex = 4;
             this._uiView.UseCompatibleStateImageBehavior = false;
             this._uiView.View = System.Windows.Forms.View.Details;
-            this._uiView.ItemActivate += new System.EventHandler(this.listView1_ItemActivate);
+            this._uiView.ItemActivate += new System.EventHandler(this._uiView_ItemActivate);
             //
             // columnHeader1
             //

@@ -48,17 +48,17 @@ namespace TalbeNia.View
             {
                 if (du.Address.Class == NAddress.AddressClass.Indoor)
                 {
-                    var addr = new SelectedIndoor(du.Address);
-                    _foundIndoorUnits.Add(du.Address.Key, addr);
-                    AddListViewItem(addr.Addr);
+                    var indoor = new SelectedIndoor(du.Address);
+                    _foundIndoorUnits.Add(du.Address.Key, indoor);
+                    AddListViewItem(indoor.Addr);
 
                     // Units without this entity can still gain an RMC row later, when the entity
                     // arrives through EntityReceived.
                     if (du.DataEntities.ContainsKey("LVAR_ad_address_rmc"))
                     {
-                        var addr1 = new SelectedIndoor(du.Address);
-                        _foundIndoorRMCUnits.Add(du.Address.Key, addr1);
-                        AddRMCListViewItem(addr1.Addr, du.DataEntities["LVAR_ad_address_rmc"].TextValue);
+                        var rmcIndoor = new SelectedIndoor(du.Address);
+                        _foundIndoorRMCUnits.Add(du.Address.Key, rmcIndoor);
+                        AddRMCListViewItem(rmcIndoor.Addr, du.DataEntities["LVAR_ad_address_rmc"].TextValue);
                     }
 
                 }
@@ -66,7 +66,7 @@ namespace TalbeNia.View
             }
 
              ServiceManager.DeviceUnitService.DeviceAdded += new EventHandler<DeviceAddedEventArgs>(DeviceUnitService_DeviceAdded);
-             ServiceManager.CommunicationService.EntityReceived += new EventHandler<DataEntityEventArgs>(DeviceUnitService_DeviceAdded);
+             ServiceManager.CommunicationService.EntityReceived += new EventHandler<DataEntityEventArgs>(CommunicationService_EntityReceived);
         }
 
         private void AddNameListViewItem(NAddress nAddress)
@@ -158,7 +158,7 @@ namespace TalbeNia.View
             AddNameListViewItem(e.Device.Address);
         }
 
-        private void DeviceUnitService_DeviceAdded(object sender, DataEntityEventArgs e)
+        private void CommunicationService_EntityReceived(object sender, DataEntityEventArgs e)
         {
             if (e.DataEntity.NSenderAddress.Class == NAddress.AddressClass.Indoor)
             {
@@ -187,7 +187,7 @@ namespace TalbeNia.View
             }
         }
 
-        private void listView1_ItemActivate(object sender, EventArgs e)
+        private void _uiView_ItemActivate(object sender, EventArgs e)
         {
             IndoorAddressInputDialog dialog = new IndoorAddressInputDialog(_uiView);
             dialog.StartPosition = FormStartPosition.CenterParent;
@@ -198,7 +198,7 @@ namespace TalbeNia.View
                 // A non-null Tag marks the row as edited. The OK handler queues only such rows and
                 // parses this Text as decimal.
                 _uiView.SelectedItems[0].SubItems[1].Tag = dialog.SetAddress;
-                _uiView.SelectedItems[0].SubItems[1].Text = dialog.SetAddress.ToString();
+                _uiView.SelectedItems[0].SubItems[1].Text = dialog.SetAddress;
 
             }
              
@@ -213,7 +213,7 @@ namespace TalbeNia.View
             {
                 _uiRMCListView.SelectedItems[0].SubItems[2].Tag = dialog.SetAddress;
                 // This Text is what the RMC OK handler parses back as a hex number.
-                _uiRMCListView.SelectedItems[0].SubItems[2].Text = dialog.SetAddress.ToString().Trim();
+                _uiRMCListView.SelectedItems[0].SubItems[2].Text = dialog.SetAddress.Trim();
 
             }
         }
@@ -306,14 +306,14 @@ namespace TalbeNia.View
         protected override void OnFormClosed(FormClosedEventArgs e)
         {
             ServiceManager.DeviceUnitService.DeviceAdded -= new EventHandler<DeviceAddedEventArgs>(DeviceUnitService_DeviceAdded);
-            ServiceManager.CommunicationService.EntityReceived -= new EventHandler<DataEntityEventArgs>(DeviceUnitService_DeviceAdded);
+            ServiceManager.CommunicationService.EntityReceived -= new EventHandler<DataEntityEventArgs>(CommunicationService_EntityReceived);
             base.OnFormClosed(e);
         }
 
         private void _uiButtonRMCCancel_Click(object sender, EventArgs e)
         {
             ServiceManager.DeviceUnitService.DeviceAdded -= new EventHandler<DeviceAddedEventArgs>(DeviceUnitService_DeviceAdded);
-          ServiceManager.CommunicationService.EntityReceived -= new EventHandler<DataEntityEventArgs>(DeviceUnitService_DeviceAdded);
+          ServiceManager.CommunicationService.EntityReceived -= new EventHandler<DataEntityEventArgs>(CommunicationService_EntityReceived);
             this.Close();
         }
 
