@@ -1,8 +1,5 @@
 using System.Linq;
 using System.Windows.Forms;
-using TalbeNia.Service;
-using TalbeNia.Shared;
-using TalbeNia.Shared.Gadget;
 using Xunit;
 using static TalbeNia.Tests.ProgramFixture;
 

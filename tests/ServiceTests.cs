@@ -101,16 +101,16 @@ namespace TalbeNia.Tests
                 Assert.Equal("2", site.Single(r => r.ProtocolID == "#IndoorUnit").Value);
 
                 string svcValve = Unit("10.00.00").DataEntities["AutoCheck_SvcValve"].TextValue;
-                TestRunResultDataSet.TestRunResultTableRow row0 = report.TestRunResultDataSet.TestRunResultTable
+                TestRunResultDataSet.TestRunResultTableRow svcValveRow = report.TestRunResultDataSet.TestRunResultTable
                     .Cast<TestRunResultDataSet.TestRunResultTableRow>().Single(r => r.ProtocolID == "AutoCheck_SvcValve");
-                Assert.Equal(svcValve, row0._0);
+                Assert.Equal(svcValve, svcValveRow._0);
 
                 // Set address 1 has no outdoor unit: its column is emptied, and the report data
                 // says "-" for it.
-                row0._1 = "stale";
+                svcValveRow._1 = "stale";
                 report.FillTestRunResultDataTable();
-                Assert.Equal(svcValve, row0._0);
-                Assert.Equal("", row0._1);
+                Assert.Equal(svcValve, svcValveRow._0);
+                Assert.Equal("", svcValveRow._1);
                 Assert.Equal("-", report.GetOutdoorData(1, "SvcValve"));
             });
         }

@@ -1,10 +1,8 @@
 using System;
 using System.Collections.Generic;
-using System.ComponentModel;
 using System.IO;
 using System.Linq;
 using System.Reflection;
-using System.Windows.Forms;
 using TalbeNia.Shared;
 using TalbeNia.Shared.Gadget;
 using TalbeNia.Shared.IO;
@@ -16,7 +14,7 @@ namespace TalbeNia.Tests
 {
     public class SharedTests
     {
-        // A frame written out by hand from DESIGN.md's wire facts. The CRC bytes 88 AA were
+        // A frame written out by hand from the NASA wire format. The CRC bytes 88 AA were
         // computed once with a separate CRC-16/XMODEM snippet over SA .. last message byte.
         static readonly byte[] HandFrame =
         {
@@ -150,7 +148,7 @@ namespace TalbeNia.Tests
         {
             GadgetFrame frame = ParseRule();
             var image = frame.ChildGadgets.OfType<ImageGadget>().Single();
-            var factor = (FactorInfo)Assert.Single(image.FactorInfos.Cast<object>());
+            var factor = (FactorInfo)Assert.Single(image.FactorInfos);
             var raised = new List<string>();
             factor.PropertyChanged += (s, e) => raised.Add(e.PropertyName);
 

@@ -21,7 +21,7 @@ namespace NasaBus
         {
             public NAddress.AddressClass Class;
             public int SetAddress;
-            public int Capacity;
+            public int CoolCapacity;
             public Dictionary<ushort, int> Values;
 
             public int Get(ushort number)
@@ -51,7 +51,7 @@ namespace NasaBus
             {
                 Seconds = seconds,
                 Units = units.Where(u => u.Address.Class == NAddress.AddressClass.Outdoor || u.Address.Class == NAddress.AddressClass.Indoor)
-                    .Select(u => new UnitRecord { Class = u.Address.Class, SetAddress = u.Address.SetAddress, Capacity = u.CoolCapacity, Values = new Dictionary<ushort, int>(u.Values) })
+                    .Select(u => new UnitRecord { Class = u.Address.Class, SetAddress = u.Address.SetAddress, CoolCapacity = u.CoolCapacity, Values = new Dictionary<ushort, int>(u.Values) })
                     .ToList()
             });
             if (_ring.Count > Capacity) _ring.RemoveAt(0);
@@ -73,7 +73,7 @@ namespace NasaBus
             // Common block: time (s), sum of indoor capacity, error code, error unit, cool/heat.
             int error = outdoor.Count > 0 ? outdoor[0].Get(0x0202) : 0;
             Le16(page, 0, snapshot.Seconds % 65000 + 1);
-            Le16(page, 2, indoor.Sum(u => u.Capacity));
+            Le16(page, 2, indoor.Sum(u => u.CoolCapacity));
             Le16(page, 4, error);
             page[6] = error != 0 ? (byte)outdoor[0].SetAddress : (byte)0xFF;
             bool cool = indoor.Any(u => u.Get(0x4000) == 1 && u.Get(0x4001) != 4);

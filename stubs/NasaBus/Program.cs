@@ -124,7 +124,7 @@ namespace NasaBus
                 // A unit does not answer what a unit sent.
                 if (Units.Any(u => u.Address.Key == packet.Sa.Key)) return;
                 int cls = (int)packet.Da.Class;
-                bool broadcast = cls >= 0xB0 && cls <= 0xB7;
+                bool broadcast = cls >= (int)NAddress.AddressClass.BroadcastSelfLayer && cls <= (int)NAddress.AddressClass.BroadcastAll;
                 List<Unit> covered = Units.Where(u => broadcast || u.Address.Key == packet.Da.Key).ToList();
                 foreach (Unit unit in covered)
                 {
